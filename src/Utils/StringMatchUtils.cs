@@ -1,0 +1,269 @@
+using SimMetrics.Net.API;
+using SimMetrics.Net.Metric;
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using PC8824.Utils;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+using System.Windows;
+using static System.Windows.Forms.VisualStyles.VisualStyleElement;
+using System.Media;
+using static System.Windows.Forms.VisualStyles.VisualStyleElement.Window;
+using System.Runtime.Intrinsics.Arm;
+using System.Windows.Interop;
+using Newtonsoft.Json.Linq;
+
+namespace PC8824.Utils
+{
+    public class StringMatchUtils
+    {
+        #region ----- NAudio设备与外包DLL设备的扬声器和接听器匹配 -----
+
+        public static int[] c = new int[20]; //记录音频播放设备匹配的最大相似度索引
+        public static int[] indexTable = new int[20]; //音频播放设备的索引表
+        public static int[] cOut = new int[20]; //记录收音设备匹配的最大相似度索引
+        public static int[] indexTableOut = new int[20]; //收音设备的索引表
+        public static string? CallPlay_Volume, Record_Volume;//获取外放和收音设备列表
+
+        /// <summary>
+        /// 获取DLL返回的放音列表 
+        /// </summary>
+        public static void getCallPlayMedia(List<string> InputDevice)
+        {
+            if (CallPlay_Volume!=null)
+            {
+                List<string> CallPlayName = new List<string>(CallPlay_Volume.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+          
+                AddDllSystemDefault(CallPlayName);
+                AmudiaToWaibao(CallPlayName, InputDevice);
+                String ndi = "";
+                InputDevice.ForEach(num => {
+                    ndi += num + "\t";
+                });
+                LogUtils.LogInfo("NAudio Radio Equipment is:" + ndi);
+                String ndd = "";
+                CallPlayName.ForEach(num => {
+                    ndd += num + "\t";
+                });
+                LogUtils.LogInfo("DLL Radio Equipment is:" + ndd);
+            }
+            else
+            {
+                LogUtils.LogInfo("(外包放音)CallPlay_Volume is null");
+            }
+        }
+
+        public static void AmudiaToWaibao(List<string> list1, List<string> list2)
+        {
+            for (int i = 0; i < c.Length; i++)
+            {
+                c[i] = 0;
+            }
+            JaroWinkler jaroWinkerDis = new JaroWinkler();
+            double max = 0.8;
+            for (int i = 0; i < list1.Count; i++)//list1元素
+            {
+                for (int j = 0; j < list2.Count; j++)//list2元素
+                {
+                    var dis = jaroWinkerDis.GetSimilarity(list2[j], list1[i]);
+                    if (dis >= max)
+                    {
+                        max = dis;
+                        c[2 * i] = i;
+                        c[2 * i + 1] = j;
+                    }
+                }
+                max = 0.8;//重置
+            }
+            CreateIndexTable(list1.Count);
+        }
+
+        /// <summary>
+        /// 获取当前的index，原始index
+        /// </summary>
+        /// <param name="i"></param>
+        /// <returns></returns>
+        public static int getCurrentIndex(int i)
+        {
+            for (int j = 0; j < c.Length; j += 2)
+            {
+                var name = c[j];
+                if (name == i)
+                {
+                    return c[j + 1];
+                }
+            }
+            return 0;//收听播号和振铃可能会用到。
+        }
+
+        /// <summary>
+        /// 根据设备的原始index 获取正确的index
+        /// </summary>
+        /// <param name="index"></param>
+        /// <returns></returns>
+        public static int GetIndexTable(int index)
+        {
+            for (int i = 1; i < c.Length; i += 2)
+            {
+                if (index == c[i])
+                {
+                    return indexTable[i];
+                }
+            }
+            return 0;
+
+        }
+
+        /// <summary>
+        /// 创建索引表
+        /// </summary>
+        /// <param name="length"></param>
+        public static void CreateIndexTable(int length)
+        {
+            for (int i = 1; i < 2 * length; i += 2)
+            {
+                indexTable[i] = c[i] - 1;
+                indexTable[i - 1] = c[i] - 1;
+            }
+            String nnn = "";
+            for( int ii=0;ii<c.Length;ii++)
+            {
+                nnn += c[ii].ToString() + "\t";
+            }
+            LogUtils.LogInfo("Sound playing equipment index is:" + nnn);
+        }
+
+
+        /// <summary>
+        /// 获取枚举设备的数组
+        /// </summary>
+        
+        public static void getRecordMedia(List<string> OutputDevice)
+        {
+            if (Record_Volume!=null)
+            {
+                List<string> RecordName = new List<string>(Record_Volume.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+                
+                AddDllSystemDefault(RecordName);
+                AmudiaToWaibaoOut(RecordName, OutputDevice);
+                String ndi = "";
+                OutputDevice.ForEach(num => {
+                    ndi += num + "\t";
+                });
+                LogUtils.LogInfo("NAudio Radio equipment is:" + ndi);
+                String ndd = "";
+                RecordName.ForEach(num => {
+                    ndd += num + "\t";
+                });
+                LogUtils.LogInfo("DLL Radio equipment is:" + ndd);
+            }
+            else
+            {
+                LogUtils.LogInfo("(外包收音)Record_Volume is null");
+            }
+        }
+
+        public static void AmudiaToWaibaoOut(List<string> list1, List<string> list2)
+        {
+            for (int i = 0; i < cOut.Length; i++)
+            {
+                cOut[i] = 0;
+            }
+            JaroWinkler jaroWinkerDis = new JaroWinkler();
+            double max = 0.8;
+            for (int i = 0; i < list1.Count; i++)//list1元素
+            {
+                for (int j = 0; j < list2.Count; j++)//list2元素
+                {
+                    var dis = jaroWinkerDis.GetSimilarity(list2[j], list1[i]);
+                    if (dis >= max)
+                    {
+                        max = dis;
+                        cOut[2 * i] = i;
+                        cOut[2 * i + 1] = j;
+                    }
+                }
+                max = 0.8;//重置
+            }
+            CreateIndexTableOut(list1.Count);
+        }
+
+        /// <summary>
+        /// 创建索号
+        /// </summary>
+        /// <param name="length"></param>
+        public static void CreateIndexTableOut(int length)
+        {
+            for (int i = 1; i < 2 * length; i += 2)
+            {
+                indexTableOut[i] = cOut[i] - 1;
+                indexTableOut[i - 1] = cOut[i] - 1;
+            }
+            String nnn = "";
+            for (int ii = 0; ii < cOut.Length; ii++)
+            {
+                nnn += cOut[ii].ToString() + "\t";
+            }
+            LogUtils.LogInfo("Radio equipment index is:" + nnn);
+        }
+        /// <summary>
+        /// 根据设备的原始index 获取正确的index
+        /// </summary>
+        /// <param name="index"></param>
+        /// <returns></returns>
+        public static int GetIndexTableOut(int index)
+        {
+            for (int i = 1; i < cOut.Length; i += 2)
+            {
+                if (index == cOut[i])
+                {
+                    return indexTableOut[i];
+                }
+            }
+            return 0;
+
+        }
+        /// <summary>
+        /// 根据播音的下标获取设备的下标
+        /// </summary>
+        /// <param name="i"></param>
+        /// <returns></returns>
+        public static int getCurrentIndexOut(int i)
+        {
+            for (int j = 0; j < cOut.Length; j += 2)
+            {
+                var name = cOut[j];
+                if (name == i)
+                {
+                    return cOut[j + 1];
+                }
+            }
+            return 0;//收听播号和振铃可能会用到。
+        }
+
+
+
+        /// <summary>
+        /// 添加系统默认设备
+        /// </summary>
+        public static void AddDllSystemDefault(List<string> DeviceList)
+        {
+            String lang = StringUtils.GetAppCurrentLanguage();
+            if (lang == "Chinese-cn")
+            {
+                DeviceList.Insert(0, "系统默认");
+            }
+            else if (lang == "Chinese-tw")
+            {
+                DeviceList.Insert(0, "系統預設");
+            }
+            else
+            {
+                DeviceList.Insert(0, "System Default");
+            }
+        }
+        #endregion
+    }
+}
