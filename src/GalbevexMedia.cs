@@ -86,7 +86,7 @@ namespace PC8824
         public static extern int CheckWavFile(byte[] File, byte[] Report, int Report_Size);
 
         [DllImport(DLL_PATH, CallingConvention = CallingConvention.StdCall)]
-        public static extern int PlayTone(int Freq1, int Freq2, int On1, int Off1, int On2, int Off2, bool F, int Audio_ID);
+        public static extern int PlayTone(int Freq1, int Freq2, int On1, int Off1, int On2, int Off2, bool local_play, int Audio_ID);
 
         [DllImport(DLL_PATH, CallingConvention = CallingConvention.StdCall)]
         public static extern int StopPlayTone();

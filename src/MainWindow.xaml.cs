@@ -63,6 +63,9 @@ namespace PC8824
 
         public MainWindow()
         {
+            // The login and setting windows in the static fields were created first; the phone
+            // window must be the one that the code finds as MainWindow.
+            Application.Current.MainWindow = this;
             EventBus.register(this);
             InitializeComponent();
             LcdTextBox = LcdBox;
@@ -170,11 +173,11 @@ namespace PC8824
                         // table.
                         if (sourceList == AudioSettingControl.CallRecordSources)
                         {
-                            return (int)StringMatchUtils.GetIndexTableOut(index);
+                            return (int)StringMatchUtils.GetIndexTableOut(StringMatchUtils.getCurrentIndexOut(index));
                         }
                         else
                         {
-                            return (int)StringMatchUtils.GetIndexTable(index);
+                            return (int)StringMatchUtils.GetIndexTable(StringMatchUtils.getCurrentIndex(index));
                         }
                     }
                 }

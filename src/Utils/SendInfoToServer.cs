@@ -1,11 +1,9 @@
 using Newtonsoft.Json;
 using PC8824.Model;
-using Sipek_G728;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Media.Effects;
-using EK_AudioCapturePlay;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
 using PC8824.ViewModel;
 

@@ -16,12 +16,10 @@ using Newtonsoft.Json;
 using PC8824.Model;
 using PC8824.Themes;
 using PC8824.Utils;
-using PC8824.ViewModels;
 using PC8824.Views;
 using PC8824.Views.Page;
 using Path = System.IO.Path;
 using System.Windows.Interop;
-using PC8824.Services;
 using System.Net.NetworkInformation;
 
 namespace PC8824.Utils

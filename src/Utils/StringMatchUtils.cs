@@ -37,7 +37,7 @@ namespace PC8824.Utils
                 List<string> CallPlayName = new List<string>(CallPlay_Volume.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
           
                 AddDllSystemDefault(CallPlayName);
-                AmudiaToWaibao(CallPlayName, InputDevice);
+                AmudiaToWaibao(InputDevice, CallPlayName);
                 String ndi = "";
                 InputDevice.ForEach(num => {
                     ndi += num + "\t";
@@ -147,7 +147,7 @@ namespace PC8824.Utils
                 List<string> RecordName = new List<string>(Record_Volume.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
                 
                 AddDllSystemDefault(RecordName);
-                AmudiaToWaibaoOut(RecordName, OutputDevice);
+                AmudiaToWaibaoOut(OutputDevice, RecordName);
                 String ndi = "";
                 OutputDevice.ForEach(num => {
                     ndi += num + "\t";

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using System.Windows;
 using PC8824.Utils;
 using PC8824.Model;
-using PC8824.Resource;
 
 namespace PC8824.ViewModel
 {

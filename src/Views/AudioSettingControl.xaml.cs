@@ -113,6 +113,9 @@ namespace PC8824.Views
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            RingtoneComboBox.ItemsSource = RingtoneSources;
+            CallPlayComboBox.ItemsSource = CallPlaySources;
+            CallRecordComboBox.ItemsSource = CallRecordSources;
             if (RingtoneSources != null)
             {
                 SetComboBoxSelection(RingtoneComboBox, Properties.Settings.Default.SelectedRingtone, RingtoneSources);

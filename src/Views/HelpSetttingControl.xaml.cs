@@ -1,4 +1,3 @@
-using PC8824.Messages;
 using PC8824.Model;
 using PC8824.Utils;
 using System;

@@ -2,8 +2,7 @@ using System.Diagnostics;
 using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Controls;
-using PC8824.Utils.ChangeInfo;
-using PC8824.Utils.ChangeInfo.Lang;
+using PC8824.Utils;
 namespace PC8824.Views
 {
     /// <summary>
@@ -24,14 +23,14 @@ namespace PC8824.Views
         {
             // The key is a fixed literal per button, so a new language needs a matching literal in
             // both calls.
-            Service.ChangeLanguagePublish("Chinese-cn");
+            ChangeInfo.Service.ChangeLanguagePublish("Chinese-cn");
             Properties.Settings.Default.Language = "Chinese-cn";
             Properties.Settings.Default.Save();
         }
 
         private void Switch_Chinese_tw(object sender, RoutedEventArgs e)
         {
-            Service.ChangeLanguagePublish("Chinese-tw");
+            ChangeInfo.Service.ChangeLanguagePublish("Chinese-tw");
             Properties.Settings.Default.Language = "Chinese-tw";
             Properties.Settings.Default.Save();
         }
@@ -39,7 +38,7 @@ namespace PC8824.Views
         private void Switch_English(object sender, RoutedEventArgs e)
         {
 
-            Service.ChangeLanguagePublish("English");
+            ChangeInfo.Service.ChangeLanguagePublish("English");
             Properties.Settings.Default.Language = "English";
             Properties.Settings.Default.Save();
         }

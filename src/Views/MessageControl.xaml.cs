@@ -6,7 +6,6 @@ using System.IO.Enumeration;
 using System;
 using System.Timers;
 using PC8824.ViewModel;
-using Galbevex;
 
 namespace PC8824.Views
 {
@@ -38,7 +37,7 @@ namespace PC8824.Views
             if (result == System.Windows.Forms.DialogResult.OK)
             {
                 string selectedPath = dialog.SelectedPath;
-                var pathBytes = Galbevex.CustomAudioControl.GetDiffAreaCodding(selectedPath);
+                var pathBytes = CustomAudioControl.GetDiffAreaCodding(selectedPath);
                 // The limit applies to the encoded bytes, not to characters; a longer path only
                 // shows an error and leaves the old path in place.
                 if (pathBytes.Length > 128)

@@ -2,7 +2,6 @@ using PC8824.Utils;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Galbevex;
 
 namespace PC8824.Views
 {

@@ -73,6 +73,7 @@ namespace PC8824.Views
             contentControl.Content = itemName switch
             {
                 nameof(MacSetting) => new MacSettingControl(),
+                nameof(LineTokenSetting) => new LineTokenControl(),
                 nameof(AudioSetting) => App.audioSettingControl,
                 nameof(RingSetting) => new RingSettingControl(),
                 nameof(LogUpdateSetting) => new Views.Page.LogUptateControl(),

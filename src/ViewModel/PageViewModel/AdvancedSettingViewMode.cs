@@ -1,5 +1,4 @@
 using PC8824.Model;
-using PC8824.Resource;
 using PC8824.Utils;
 using PC8824.Views;
 using PC8824.Views.Page;
@@ -19,7 +18,7 @@ namespace PC8824.ViewModel.PageViewModel
     /// Backs the advanced settings page. Toggling either property applies its effect immediately,
     /// and only when the value actually changes.
     /// </summary>
-    internal class AdvancedSettingViewMode : ViewModelBase
+    internal class AdvancedSettingViewMode : GalaSoft.MvvmLight.ViewModelBase
     {
         public AdvancedSettingViewMode() { }
         private bool _isChecked;

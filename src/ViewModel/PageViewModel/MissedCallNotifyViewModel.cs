@@ -1,4 +1,3 @@
-using PC8824.Views.x32;
 using System.Windows;
 
 

@@ -1,0 +1,8 @@
+namespace PC8824
+{
+    public enum RTP_MODE
+    {
+        CLIENT,
+        SERVER
+    }
+}
