@@ -639,22 +639,15 @@ namespace PC8824
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // The handler is picked once at load, so a changed Keyboard_Events setting applies
-            // from the next load. When it is off, Enter and Space are swallowed so they never
-            // press the focused button.
+            // The handler is picked at load; the advanced page swaps it by name. When it is off,
+            // Enter and Space are swallowed so they never press the focused button.
             if (Settings.Default.Keyboard_Events == true)
             {
                 PreviewKeyDown += new KeyEventHandler(Window_PreviewKeyDown);
             }
             else
             {
-                PreviewKeyDown += (s, args) =>
-                {
-                    if (args.Key == Key.Enter || args.Key == Key.Space)
-                    {
-                        args.Handled = true;
-                    }
-                };
+                PreviewKeyDown += new KeyEventHandler(Window_PreviewKeyDown1);
             }
         }
         public void Window_PreviewKeyDown1(object sender, KeyEventArgs e)
@@ -794,15 +787,6 @@ namespace PC8824
             if (++Constants.CurrentFeatureKeyIndex > 4) Constants.CurrentFeatureKeyIndex = 1;
             dataModel = SavaDataUtils.LoadDataFromJson("appsettings" + Constants.CurrentFeatureKeyIndex + ".json");
             SavaDataUtils.GetDssContent(ref DssButton, dataModel);
-            for (byte i = 0; i < 24; i++)
-            {
-                // Page p, key i is labelled i + 1 + (p - 1) * 24: page 3, key 0 reads "49", and
-                // page 4, key 23 reads "96".
-                DssButton[i].Content = (i + 1 + (Constants.CurrentFeatureKeyIndex - 1) * 24).ToString();
-                DssButton[i].ToolTip = (i + 1 + (Constants.CurrentFeatureKeyIndex - 1) * 24).ToString();
-            }
-
-
             SavaDataUtils.SaveDssDate();
 
         }
@@ -811,8 +795,8 @@ namespace PC8824
         {
             List<string> paths = BGSwitchUtils.GetAllImageAndButtonExPaths(Root, "DefaultUI");
             // Paging back restores the default background image.
-            MainViewModel.backPath = "pack://application:,,,/Resources/DefaultUI";
-            String imgPath = MainViewModel.backPath + "/BackGround/bg.png";
+            MainViewModel.backPath = "pack://application:,,,/Resources/DefaultUI/";
+            String imgPath = MainViewModel.backPath + "BackGround/bg.png";
 
             BitmapImage backImg = new BitmapImage();
             backImg.BeginInit();

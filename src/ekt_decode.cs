@@ -1268,6 +1268,8 @@ public class ekt_decode
 			_ = gb2312.GetString(recordBuffer, 0, recordLength);
 			GalbevexMedia.Stop_RTP_Audio_Session(recordBuffer);
 			_ = gb2312.GetString(recordBuffer, 0, recordLength);
+			rtp_temp_port = 0;
+			rtp_temp_ip = "";
 		}
 		else if (channel == 1)
 		{
@@ -1495,6 +1497,17 @@ public class ekt_decode
 				LogUtils.LogInfo("Get Non-ASCII data:" + cmd1.ToString("X2"));
 				cmd1 = 32;
 			}
+			if (cmd1 == 127 || cmd1 == 126)
+			{
+				if (cmd1 == 127)
+				{
+					cmd1 = 60;
+				}
+				else
+				{
+					cmd1 = 62;
+				}
+			}
 			lcd_buff[lcd_y_pos + 2, lcd_x_pos++] = cmd1;
 			pair = "[" + (char)cmd1;
 			if (lcd_x_pos >= 16)
@@ -1518,17 +1531,6 @@ public class ekt_decode
 			}
 			else
 			{
-				if (cmd1 == 127 || cmd1 == 126)
-				{
-					if (cmd1 == 127)
-					{
-						cmd1 = 60;
-					}
-					else
-					{
-						cmd1 = 62;
-					}
-				}
 				if (cmd2 == 127 || cmd2 == 126)
 				{
 					if (cmd2 == 127)
@@ -1695,9 +1697,9 @@ public class ekt_decode
 		}
 		else if (in_dur)
 		{
-			call_dur[0] = (byte)((cmd1 / 10 << 4) | (cmd1 % 10));
-			call_dur[1] = (byte)((cmd2 / 10 << 4) | (cmd2 % 10));
-			message = "Duration Time:" + call_dur[0].ToString("X2") + call_dur[1].ToString("X2");
+			call_dur[0] = cmd1;
+			call_dur[1] = cmd2;
+			message = "Duration Time:" + call_dur[0].ToString("D2") + ":" + call_dur[1].ToString("D2");
 			LogUtils.LogInfo(message);
 			in_dur = false;
 		}
@@ -1849,7 +1851,7 @@ public class ekt_decode
 				show_dt_row = -1;
 				for (int i = 11; i < 16; i++)
 				{
-					lcd_buff[row, i] = 32;
+					lcd_buff[row + 2, i] = 32;
 				}
 				lcd_update = true;
 				LogUtils.LogInfo("Clean call duration in row " + row);

@@ -135,13 +135,13 @@ namespace PC8824.ViewModel
         }
         /// <summary>
         /// The first switch handles dial pad, f1 to f3, microphone and navigation keys with no
-        /// throttling. The second block handles the remaining keys behind the 1.2 s gate. Every
-        /// press reaches the second block, so a digit press also closes the gate and can swallow a
-        /// direct-station press made right after it.
+        /// throttling. The second block handles the remaining keys behind the 1.2 s gate; only
+        /// those keys take the gate.
         /// </summary>
         public  void DigitButtonPressDeal(DigitButton button)
         {
             //预先播放声音  表现为优先响应操作
+            bool gated = false;
             switch (button)
             {
                 case DigitButton.one:
@@ -244,11 +244,11 @@ namespace PC8824.ViewModel
                     if (result10 == true)
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                     break;
-
+                default:
+                    gated = true;
+                    break;
             }
-            // Runs for every button, including those already handled above. In that case no case
-            // matches and result5 stays false, but the gate is still taken and the timer started.
-            if (isExecuting == false)
+            if (gated && isExecuting == false)
             {
                 clickCount++;
                 isExecuting = true;
