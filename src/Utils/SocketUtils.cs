@@ -78,7 +78,8 @@ namespace PC8824.Utils
         public async Task<bool> ConnectServer(String ip, int port)
         {
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            IPAddress address = IPAddress.Parse(ip);
+            // A domain name resolves to its IPv4 address; an address typed as digits stays as it is.
+            IPAddress address = (await Dns.GetHostAddressesAsync(ip)).First(a => a.AddressFamily == AddressFamily.InterNetwork);
             IPEndPoint endpoint = new IPEndPoint(address, port);
 
             socket.Bind(new IPEndPoint(IPAddress.Any, 0));

@@ -178,10 +178,10 @@ namespace PC8824.Views
                     // Add "System Default" option to both lists
                     StringUtils.AddSystemDefault(ref InputDevice, ref OutputDevice);
 
-                    // Update the UI with the new device lists
-                    RingtoneComboBox.ItemsSource = InputDevice;
-                    CallPlayComboBox.ItemsSource = InputDevice;
-                    CallRecordComboBox.ItemsSource = OutputDevice;
+                    // Update the UI and the lists that Window_Loaded and SelectionChanged read
+                    RingtoneComboBox.ItemsSource = RingtoneSources = InputDevice;
+                    CallPlayComboBox.ItemsSource = CallPlaySources = InputDevice;
+                    CallRecordComboBox.ItemsSource = CallRecordSources = OutputDevice;
 
                     // Update the DLL devices list
                     SettingWindow.UpdateDllDevicesList();

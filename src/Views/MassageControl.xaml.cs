@@ -18,7 +18,6 @@ namespace PC8824.Views
         public MacSettingControl()
         {
             InitializeComponent();
-            this.DataContext = this;
 
             var N = Properties.Settings.Default.IsMacAuto;
             isMacAuto = N;
@@ -31,6 +30,7 @@ namespace PC8824.Views
                                           Distinct().
                                           Take(5).
                                           ToList(); ;
+            this.DataContext = this;
 
             AutoModeMacInfo.SelectedIndex = 0;
             ManualModeMacInfo.SelectedIndex = 0;
