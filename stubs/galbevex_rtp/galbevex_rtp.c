@@ -7,8 +7,11 @@
  * It plays, records and sends nothing: no audio device, no RTP, no files
  * written. Every function returns 0 and does nothing, except that:
  *   - Get_Version writes "stand-in 1.0";
- *   - Get_waveInDev / Get_waveOutDev write an empty device list (one zero
- *     byte; a real list is "\r\n"-separated names ending in a zero byte);
+ *   - Get_waveInDev / Get_waveOutDev write the system's wave input / output
+ *     device names on Windows, each ended by "\r\n", then a zero byte (the
+ *     caller gives 1000 bytes); elsewhere an empty list (one zero byte);
+ *   - PlayFileA / PlayFileB / Start_PlugIn open the named file and return -1
+ *     when it cannot be opened;
  *   - Stop_RTP_Audio_Session / Disable_RTP_Record write an empty file name;
  *   - Get_Status fills the STATUS with zeros;
  *   - CheckWavFile really checks the file: 0 for a readable RIFF/WAVE file,
@@ -18,8 +21,8 @@
  * Build for Windows with MinGW. On 32-bit, stdcall names would be exported
  * decorated (Get_Version@4); --kill-at exports them bare, as DllImport looks
  * them up. 64-bit has no such decoration; the flag is harmless there.
- *   64-bit: x86_64-w64-mingw32-gcc -shared -O2 -o Galbevex_RTP_DLL.dll galbevex_rtp.c -Wl,--kill-at
- *   32-bit: i686-w64-mingw32-gcc -shared -O2 -o Galbevex_RTP_DLL.dll galbevex_rtp.c -Wl,--kill-at
+ *   64-bit: x86_64-w64-mingw32-gcc -shared -O2 -o Galbevex_RTP_DLL.dll galbevex_rtp.c -Wl,--kill-at -lwinmm
+ *   32-bit: i686-w64-mingw32-gcc -shared -O2 -o Galbevex_RTP_DLL.dll galbevex_rtp.c -Wl,--kill-at -lwinmm
  * Check the names with: x86_64-w64-mingw32-objdump -p Galbevex_RTP_DLL.dll
  *
  * Build on Linux:
@@ -35,6 +38,8 @@
 #include <string.h>
 
 #ifdef _WIN32
+#include <windows.h>
+#include <mmsystem.h>
 #define GV_EXPORT __declspec(dllexport)
 #define GV_CALL __stdcall
 #elif defined(__GNUC__)
@@ -80,6 +85,33 @@ static void put_text(char *buf, int size, const char *text)
     buf[n] = '\0';
 }
 
+/* 0 when the named file can be opened for reading, -1 when it cannot. */
+static int open_file(const char *file)
+{
+    FILE *f;
+
+    if (file == NULL || (f = fopen(file, "rb")) == NULL)
+        return -1;
+    fclose(f);
+    return 0;
+}
+
+/* The caller gives this many bytes for a device list. */
+#define DEV_LIST_SIZE 1000
+
+/* Appends name and "\r\n" to the zero-terminated list if the whole line fits. */
+#ifdef _WIN32
+static void add_device(char *list, const char *name)
+{
+    size_t used = strlen(list), n = strlen(name);
+
+    if (used + n + 2 < DEV_LIST_SIZE) {
+        memcpy(list + used, name, n);
+        memcpy(list + used + n, "\r\n", 3);
+    }
+}
+#endif
+
 /* The caller gives 64 bytes. */
 GV_EXPORT int GV_CALL Get_Version(char *version)
 {
@@ -90,15 +122,37 @@ GV_EXPORT int GV_CALL Get_Version(char *version)
 
 GV_EXPORT int GV_CALL Get_waveInDev(char *list)
 {
-    if (list != NULL)
-        list[0] = '\0';
+    if (list == NULL)
+        return 0;
+    list[0] = '\0';
+#ifdef _WIN32
+    {
+        UINT i, n = waveInGetNumDevs();
+        WAVEINCAPSA caps;
+
+        for (i = 0; i < n; i++)
+            if (waveInGetDevCapsA(i, &caps, sizeof caps) == MMSYSERR_NOERROR)
+                add_device(list, caps.szPname);
+    }
+#endif
     return 0;
 }
 
 GV_EXPORT int GV_CALL Get_waveOutDev(char *list)
 {
-    if (list != NULL)
-        list[0] = '\0';
+    if (list == NULL)
+        return 0;
+    list[0] = '\0';
+#ifdef _WIN32
+    {
+        UINT i, n = waveOutGetNumDevs();
+        WAVEOUTCAPSA caps;
+
+        for (i = 0; i < n; i++)
+            if (waveOutGetDevCapsA(i, &caps, sizeof caps) == MMSYSERR_NOERROR)
+                add_device(list, caps.szPname);
+    }
+#endif
     return 0;
 }
 
@@ -130,9 +184,8 @@ GV_EXPORT int GV_CALL Stop_RTP_Audio_Session(char *file)
 
 GV_EXPORT int GV_CALL Start_PlugIn(char *file, int repeat_flag)
 {
-    UNUSED(file);
     UNUSED(repeat_flag);
-    return 0;
+    return open_file(file);
 }
 
 GV_EXPORT int GV_CALL Stop_PlugIn(void)
@@ -160,18 +213,16 @@ GV_EXPORT int GV_CALL Set_RTP_Record_Path(char *path)
 
 GV_EXPORT int GV_CALL PlayFileA(char *file, int audio_id, int repeat_flag)
 {
-    UNUSED(file);
     UNUSED(audio_id);
     UNUSED(repeat_flag);
-    return 0;
+    return open_file(file);
 }
 
 GV_EXPORT int GV_CALL PlayFileB(char *file, int audio_id, int repeat_flag)
 {
-    UNUSED(file);
     UNUSED(audio_id);
     UNUSED(repeat_flag);
-    return 0;
+    return open_file(file);
 }
 
 GV_EXPORT int GV_CALL StopPlayFileA(void)
