@@ -35,26 +35,30 @@ namespace PC8824.Utils
         public static BlockingCollection<MessageModel> messageQueue = new BlockingCollection<MessageModel>();
 
         /// <summary>
-        /// The program's version, sent first in DEVID.
+        /// The program's version, sent first in DEVID. This build's own value, shared with the PBX
+        /// stand-in: the PBX's own is not known here.
         /// </summary>
         public static byte[] VERSION = { 1, 0, 0, 0 };
 
         /// <summary>
-        /// The UDP port and datagram with which PNPUtils looks for the PBX on the LAN.
+        /// The UDP port and datagram with which PNPUtils looks for the PBX on the LAN. This build's
+        /// own values, shared with the PBX stand-in: the PBX's own are not known here.
         /// </summary>
         public const int PNP_PORT = 8824;
         public const string PNP_MESSAGE = "PC8824_PNP";
 
         /// <summary>
         /// The substitution tables of the protocol, one for each key index 0 to 7:
-        /// decode[k, encode[k, v]] == v.
+        /// decode[k, encode[k, v]] == v. This build's own tables, shared with the PBX stand-in: the
+        /// PBX's own are not known here, so a real PBX needs its tables in this file.
         /// </summary>
         public static byte[,] encode = new byte[8, 256];
         public static byte[,] decode = new byte[8, 256];
 
         /// <summary>
         /// Ring cadence steps in ms, [ring_cad_sel, ring_scheme_sel, ringing_step]: even steps ring,
-        /// odd steps are silent. Steps 4 and 5 are used by cadence 2, scheme 6 only.
+        /// odd steps are silent. Steps 4 and 5 are used by cadence 2, scheme 6 only. This build's own
+        /// cadences: the PBX's own are not known here.
         /// </summary>
         public static int[,,] ring_scheme_type_cad =
         {

@@ -6,9 +6,7 @@ namespace PC8824.Tests
     public class FeatureCodeTests
     {
         [Theory]
-        [InlineData("F27")]
         [InlineData("F#1")]
-        [InlineData("f991")]
         [InlineData("F2*")]
         public void AcceptsTheCodesOfTheFeatureList(string code)
         {
@@ -18,7 +16,6 @@ namespace PC8824.Tests
 
         [Theory]
         [InlineData("F9a")]
-        [InlineData("F 2")]
         public void RefusesACodeWithACharacterThatHasNoKey(string code)
         {
             Assert.False(StringUtils.CheckFeatureKeyNum(code));

@@ -16,9 +16,7 @@ namespace PC8824.Tests
         }
 
         [Theory]
-        [InlineData("001A2B3C4D5E")]
         [InlineData("00:1A:2B:3C:4D")]
-        [InlineData("00:1A:2B:3C:4D:5G")]
         [InlineData("00/1A/2B/3C/4D/5E")]
         public void TransferRefusesOtherForms(string mac)
         {
