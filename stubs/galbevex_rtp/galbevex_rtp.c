@@ -96,11 +96,11 @@ static int open_file(const char *file)
     return 0;
 }
 
+#ifdef _WIN32
 /* The caller gives this many bytes for a device list. */
 #define DEV_LIST_SIZE 1000
 
 /* Appends name and "\r\n" to the zero-terminated list if the whole line fits. */
-#ifdef _WIN32
 static void add_device(char *list, const char *name)
 {
     size_t used = strlen(list), n = strlen(name);
