@@ -32,15 +32,16 @@ namespace PC8824.Utils
             get
             {
                 // Double-checked lock, so only one instance is built even when first accessed from
-                // several threads. The collection is created together with the instance.
+                // several threads. The collection is created before the instance is published, so
+                // a thread that sees the instance also sees the collection.
                 if (instance == null)
                 {
                     lock (lockObject)
                     {
                         if (instance == null)
                         {
-                            instance = new AddressBookUtils();
                             addressBookModels = new ObservableCollection<AddressBookModel>();
+                            instance = new AddressBookUtils();
                         }
                     }
                 }
@@ -91,7 +92,8 @@ namespace PC8824.Utils
         {
             try
             {
-                if (addressBookModels !=null && addressBookModels.Count !=0 )
+                // An empty list is written too, so contacts deleted down to none stay deleted.
+                if (addressBookModels !=null)
                 {
                     string jsonData = Newtonsoft.Json.JsonConvert.SerializeObject(addressBookModels);
                     File.WriteAllText(path, jsonData);
@@ -100,7 +102,7 @@ namespace PC8824.Utils
                 }
                 else
                 {
-                    LogUtils.LogInfo("AddressBook data length is 0 or addressBookModels is null");
+                    LogUtils.LogInfo("AddressBook addressBookModels is null");
                 }
              
             }
@@ -121,10 +123,16 @@ namespace PC8824.Utils
                     string jsonData = File.ReadAllText(path);
                     if (jsonData.Length != 0 && addressBookModels != null)
                     {
-                        // 清空 ObservableCollection，防止出现追加的情况导致数据重复问题
-                        addressBookModels.Clear();
                         // 解析 JSON 数据到 ObservableCollection
-                        addressBookModels = Newtonsoft.Json.JsonConvert.DeserializeObject<ObservableCollection<AddressBookModel>>(jsonData);
+                        ObservableCollection<AddressBookModel>? loaded = Newtonsoft.Json.JsonConvert.DeserializeObject<ObservableCollection<AddressBookModel>>(jsonData);
+                        // 清空 ObservableCollection，防止出现追加的情况导致数据重复问题
+                        // The same collection is refilled, so views bound to it see the loaded
+                        // contacts; a file that does not parse leaves it as it was.
+                        addressBookModels.Clear();
+                        foreach (AddressBookModel model in loaded ?? Enumerable.Empty<AddressBookModel>())
+                        {
+                            addressBookModels.Add(model);
+                        }
                         LogUtils.LogInfo("(LoadJson)Data loaded from file successfully.");
                     }
                     else

@@ -31,6 +31,10 @@ namespace PC8824.Utils
         /// 接受数据的大小设置
         /// </summary>
         private static byte[] recvBuffer = new byte[4096];
+        /// <summary>
+        /// What a read left after its last whole message, kept for the next read.
+        /// </summary>
+        private static String rx_pending = "";
 
         public static Socket socket;
 
@@ -88,7 +92,8 @@ namespace PC8824.Utils
 
             IAsyncResult result = socket.BeginConnect(endpoint, new AsyncCallback(ConnectCallback), socket);
 
-            bool success = await Task.Run(() => result.AsyncWaitHandle.WaitOne(5000, true));
+            // A connect that completed but failed, such as a refused one, is no success.
+            bool success = await Task.Run(() => result.AsyncWaitHandle.WaitOne(5000, true)) && socket.Connected;
             LogUtils.LogInfo("SocketUtils ConnectServer success is " + success);
             if (success)
             {
@@ -97,6 +102,7 @@ namespace PC8824.Utils
                 {
                     SourceIp = LocalEndPoint.Address.ToString();
                 }
+                rx_pending = "";
 
                 socket.BeginReceive(recvBuffer, 0, recvBuffer.Length, SocketFlags.None, new AsyncCallback(ReceivedCallBack), socket);
 
@@ -145,10 +151,10 @@ namespace PC8824.Utils
         /// </summary>
         public void Closed()
         {
-            if (socket != null && socket.Connected)
+            if (socket != null)
             {
                 //将Socket设置为禁止发送和接受数据  
-                socket.Shutdown(SocketShutdown.Both);
+                if (socket.Connected) socket.Shutdown(SocketShutdown.Both);
                 //关闭Socket
                 socket.Close();
             }
@@ -236,10 +242,15 @@ namespace PC8824.Utils
                                 #region Tcp Receive Logic
                                 if (socket != null)
                                 {
-                                    int rx_total_len = socket.EndReceive(ar);
+                                    // EndReceive above already ended this read.
+                                    int rx_total_len = bytesRead;
                                     LogUtils.LogInfo("Rx Total len:" + rx_total_len);
                                     int this_proc_len = 0;
-                                    String multi_data = Encoding.ASCII.GetString(recvBuffer, 0, rx_total_len).Trim();
+                                    String multi_data = rx_pending + Encoding.ASCII.GetString(recvBuffer, 0, rx_total_len);
+                                    // A message split across reads waits for its end in rx_pending.
+                                    int whole_len = multi_data.LastIndexOf('}') + 1;
+                                    rx_pending = multi_data.Substring(whole_len);
+                                    multi_data = multi_data.Substring(0, whole_len).Trim();
                                     
                                     String[] multi_command = StringUtils.SpiltString(multi_data);
                                     foreach (String command in multi_command)
@@ -432,7 +443,7 @@ namespace PC8824.Utils
                             stopwatch.Start();
                             int decode_len = ekt_decode.decode_string(msgbuff.info, ref privatedecode);
                             LogUtils.LogInfo("收到LINKID,长度为" + decode_len);
-                            if (decode_len < 2) return;
+                            if (decode_len < 2) continue;
                             if (privatedecode != null)
                             {
                                 if (privatedecode[1] == 0x04)
@@ -627,7 +638,7 @@ namespace PC8824.Utils
                                 {
                                     ccb_verison += (char)privatedecode[2 + 6 + 1 + ii + local_len];
                                 }
-                                if (ccb_verison.IndexOf('\0') > 0) ccb_verison = ccb_verison.Substring(0, ccb_verison.IndexOf('\0'));
+                                if (ccb_verison.IndexOf('\0') >= 0) ccb_verison = ccb_verison.Substring(0, ccb_verison.IndexOf('\0'));
 
                                 LogUtils.LogInfo("AuthMac：" + allow_mac + "ext_number:" + ext_localNumber + "ccb_version:" + ccb_verison);
                             }

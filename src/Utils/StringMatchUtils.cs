@@ -57,6 +57,12 @@ namespace PC8824.Utils
 
         public static void AmudiaToWaibao(List<string> list1, List<string> list2)
         {
+            // Two slots a device: the tables grow when the list has more than ten.
+            if (c.Length < 2 * list1.Count)
+            {
+                c = new int[2 * list1.Count];
+                indexTable = new int[2 * list1.Count];
+            }
             for (int i = 0; i < c.Length; i++)
             {
                 c[i] = 0;
@@ -167,6 +173,12 @@ namespace PC8824.Utils
 
         public static void AmudiaToWaibaoOut(List<string> list1, List<string> list2)
         {
+            // Two slots a device: the tables grow when the list has more than ten.
+            if (cOut.Length < 2 * list1.Count)
+            {
+                cOut = new int[2 * list1.Count];
+                indexTableOut = new int[2 * list1.Count];
+            }
             for (int i = 0; i < cOut.Length; i++)
             {
                 cOut[i] = 0;

@@ -34,14 +34,13 @@ namespace PC8824.Utils
 
         public void InitialTray()
         {
-            // "favicon.ico" is resolved against the process's current directory, and the Icon
-            // constructor throws if the file is not there.
+            // "favicon.ico" is read from the program's folder, whatever folder it was started in.
             _notifyIcon = new NotifyIcon
             {
                 BalloonTipText = (string)System.Windows.Application.Current.FindResource("Tray_Running"),
                 Text = (string)System.Windows.Application.Current.FindResource("App_Name"),
                 Visible = true,
-                Icon = new System.Drawing.Icon("favicon.ico")
+                Icon = new System.Drawing.Icon(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "favicon.ico"))
             };
             //托盘图标点击事件
             _notifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(TrayIcon_MouseClick);

@@ -40,8 +40,9 @@ namespace PC8824.Utils
         {
             if (IsNumberString(suffix))
             {
-                // Only 1 to 65535 is accepted, so "0" and "65536" both return false.
-                if (int.Parse(suffix) <= 0 || int.Parse(suffix) > 65535)
+                // Only 1 to 65535 is accepted, so "0", "65536" and digits past the int range all
+                // return false.
+                if (!int.TryParse(suffix, out int port) || port <= 0 || port > 65535)
                 {
                     return false;
                 }

@@ -38,5 +38,22 @@ namespace PC8824.Tests
             Assert.Equal(0, StringMatchUtils.GetIndexTableOut(StringMatchUtils.getCurrentIndexOut(1)));
             Assert.Equal(-1, StringMatchUtils.GetIndexTableOut(StringMatchUtils.getCurrentIndexOut(2)));
         }
+
+        [Fact]
+        public void TenDevicesAndTheDefaultStillMatch()
+        {
+            var names = new List<string> { "Speakers", "Headphones", "HDMI Output", "Line Out", "Bluetooth", "USB Dock", "Monitor", "Optical", "Virtual Cable", "Front Panel" };
+            var library = new List<string>(names);
+            library.Reverse();
+            StringMatchUtils.CallPlay_Volume = StringMatchUtils.Record_Volume = string.Join("\r\n", library) + "\r\n";
+            var system = new List<string>(names);
+            StringMatchUtils.AddDllSystemDefault(system);
+
+            StringMatchUtils.getCallPlayMedia(system);
+            StringMatchUtils.getRecordMedia(system);
+
+            Assert.Equal(0, StringMatchUtils.GetIndexTable(StringMatchUtils.getCurrentIndex(10)));
+            Assert.Equal(9, StringMatchUtils.GetIndexTableOut(StringMatchUtils.getCurrentIndexOut(1)));
+        }
     }
 }

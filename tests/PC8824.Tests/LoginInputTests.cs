@@ -26,6 +26,7 @@ namespace PC8824.Tests
         [Theory]
         [InlineData("65536")]
         [InlineData("80a")]
+        [InlineData("99999999999")]
         public void RefusesAPortThatIsNotANumberOrOutOfRange(string port)
         {
             Assert.False(UrlVerifyUtils.IsLegalPort(port));

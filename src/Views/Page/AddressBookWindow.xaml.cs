@@ -12,7 +12,7 @@ namespace PC8824.Views.Page
         public AddressBookWindow()
         {
             InitializeComponent();
-            // LoadDataFromJson may replace the collection, so the grid takes it after the load.
+            // LoadDataFromJson refills this same collection, so the grid follows each load.
             dataGrid.ItemsSource = AddressBookUtils.addressBookModels;
         }
 
