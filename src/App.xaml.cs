@@ -99,8 +99,8 @@ namespace PC8824
             // This property must be set before Configure so the log4net config can read the log
             // file path.
             GlobalContext.Properties["LogFilePath"] = logfile;
-            // A relative path is resolved against the current working directory.
-            XmlConfigurator.Configure(new System.IO.FileInfo("log4net.config"));
+            // Read from the program's folder, whatever folder it was started in.
+            XmlConfigurator.Configure(new System.IO.FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
             byte[] ss = CustomAudioControl.GetDiffAreaCodding(logPath);
             //该用c，c++传过去，避免出现编码不一致问题
             GalbevexMedia.Set_Log_Path(ss);

@@ -345,9 +345,9 @@ namespace PC8824
             if (CurrentRightButton != null)
             {
                 string buttonName= CurrentRightButton.Name;
-                // Resets the label to the digits of the button name, at most six: "Dss_12_Content"
-                // becomes "12".
-                CurrentRightButton.Content = new string(buttonName.Where(char.IsDigit).Take(6).ToArray());
+                // Resets the label to the key's number on this page, as GetDssContent numbers it:
+                // "Dss_12_Content" becomes "12" on page 1 and "36" on page 2.
+                CurrentRightButton.Content = (int.Parse(new string(buttonName.Where(char.IsDigit).Take(6).ToArray())) + (Constants.CurrentFeatureKeyIndex - 1) * 24).ToString();
                 CurrentRightButton.ToolTip = CurrentRightButton.Content;
                 SavaDataUtils.SaveDssDate();
             }
@@ -472,9 +472,9 @@ namespace PC8824
 
                         Btn_Mute_Light.Icon = bitmapImage;
 
-                        // Mute starts the plug-in with ".\ring\EKTWAV29.bin" and type 1; unmute
-                        // stops it.
-                        string midname = ".\\ring\\EKTWAV";
+                        // Mute starts the plug-in with ring\EKTWAV29.bin in the program's folder
+                        // and type 1; unmute stops it.
+                        string midname = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ring", "EKTWAV");
                         String wfile;
                         wfile = midname + 29.ToString() + ".bin";
                         /* 防止出现乱码 */

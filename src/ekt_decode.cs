@@ -356,7 +356,7 @@ public class ekt_decode
 		{
 			EventBus.post(new EventMessage(EventType.Reminder, true));
 		}
-		string filePath = ".\\ring\\EKTWAV" + index + ".bin";
+		string filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ring", "EKTWAV" + index + ".bin");
 		LogUtils.LogInfo("Play File :" + (use_dll_play_file ? "DLL " : "SP ") + filePath + "\tRing Scheme:" + ring_scheme_sel);
 		if (use_dll_play_file)
 		{
@@ -1086,7 +1086,7 @@ public class ekt_decode
 		int nextHead = ring_head;
 		if (!SocketUtils.socket_connected)
 		{
-			ring_head = (ring_head = 0);
+			ring_head = (ring_tail = 0);
 			return false;
 		}
 		if (++nextHead >= 16)
@@ -2172,7 +2172,7 @@ public class ekt_decode
 			ring_type_sel = cmd2;
 			beep_type_sel = cmd2;
 		}
-		else if (cmd2 >= 16 && cmd2 <= 36)
+		else if (cmd2 >= 16 && cmd2 <= 35)
 		{
 			ring_type_sel = cmd2;
 		}
@@ -2327,7 +2327,7 @@ public class ekt_decode
 			if (++sec_cnt >= 60)
 			{
 				sec_cnt = 0;
-				if (++min_cnt > 60)
+				if (++min_cnt >= 60)
 				{
 					min_cnt = 0;
 					hour_cnt++;
@@ -2441,7 +2441,7 @@ public class ekt_decode
 		int hour = ccb_time[0];
 		if (!mode_24hr)
 		{
-			hour = ((ccb_time[0] == 12) ? ccb_time[0] : (ccb_time[0] % 12));
+			hour = ((ccb_time[0] % 12 == 0) ? 12 : (ccb_time[0] % 12));
 		}
 		string prefix = line2_str;
 		string hourText = prefix + string.Format("{0,2}", hour) + ":";
@@ -2452,12 +2452,14 @@ public class ekt_decode
 	public static List<string> GetMediaOutDev()
 	{
 		List<string> list = new List<string>();
-		MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active);
+		using MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
+		MMDeviceCollection devices = enumerator.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active);
 		StringMatchUtils.AddDllSystemDefault(list);
 		foreach (MMDevice item in devices)
 		{
 			list.Add(item.FriendlyName);
 			Console.WriteLine(item.FriendlyName);
+			item.Dispose();
 		}
 		return list;
 	}
@@ -2465,12 +2467,14 @@ public class ekt_decode
 	public static List<string> GetMediaInDev()
 	{
 		List<string> list = new List<string>();
-		MMDeviceCollection devices = new MMDeviceEnumerator().EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active);
+		using MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
+		MMDeviceCollection devices = enumerator.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active);
 		StringMatchUtils.AddDllSystemDefault(list);
 		foreach (MMDevice item in devices)
 		{
 			list.Add(item.FriendlyName);
 			Console.WriteLine(item.FriendlyName);
+			item.Dispose();
 		}
 		return list;
 	}

@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight.Command;
 using PC8824.Utils;
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Windows;
 using Newtonsoft.Json;
 
@@ -15,8 +16,8 @@ namespace PC8824.ViewModel
         string InstallationSettingsUrl = "https://www.vendor-site.example/tw/wp-content/uploads/sites/3/2023/08/PC-8824_%e5%ae%89%e8%a3%9d%e8%a8%ad%e5%ae%9a.pdf";
         string DisplayPhoneUrl = "https://www.vendor-site.example/tw/wp-content/uploads/sites/3/2023/07/SDX500%E9%A1%AF%E7%A4%BA%E5%9E%8B%E6%93%8D%E4%BD%9C_whole-copy_418-000396R.pdf";
         string GalbevexSiteUrl = "https://www.vendor-site.example/tw/";
-        string License = ".\\GalbevexLicense.pdf";
-        string LineTokenWord = ".\\PC8824LineNotify_setting_procedure1.docx";
+        string License = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GalbevexLicense.pdf");
+        string LineTokenWord = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PC8824LineNotify_setting_procedure1.docx");
 
         private RelayCommand<string> openUrlCommand;
         public RelayCommand<string> OpenUrlCommand

@@ -110,13 +110,14 @@ namespace PC8824.ViewModel
         }
         /// <summary>
         /// System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread. This
-        /// reopens the gate and stops the timer until the next accepted press starts it.
+        /// stops the timer, then reopens the gate, so a press that closes the gate meanwhile
+        /// restarts the timer and is never left without one.
         /// </summary>
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
+            timer.Stop();
             clickCount = 0;
             isExecuting = false;
-            timer.Stop();
         }
         /// <summary>
         /// The key code is 16 + digit, e.g. 5 gives 21. demo_type_sel runs whether or not the key

@@ -39,9 +39,9 @@ namespace PC8824.Views
                 if (inputText == "")//恢复默认字符
                 {
                     string desiredText = MainWindow.CurrentRightButton.Name;
-                    // Blank input restores the label from the first six digits of the button's
-                    // name, e.g. "Btn1234567" gives "123456".
-                    MainWindow.CurrentRightButton.Content = new string(desiredText.Where(char.IsDigit).Take(6).ToArray());
+                    // Blank input restores the key's number on this page from the digits of the
+                    // button's name, e.g. "Dss_12_Content" gives "12" on page 1 and "36" on page 2.
+                    MainWindow.CurrentRightButton.Content = (int.Parse(new string(desiredText.Where(char.IsDigit).Take(6).ToArray())) + (Constants.CurrentFeatureKeyIndex - 1) * 24).ToString();
                     // This closes with result false, yet the save and logs below still run.
                     CancelButton_Click(null, null);
                 }

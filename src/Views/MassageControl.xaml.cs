@@ -89,8 +89,8 @@ namespace PC8824.Views
         }
 
         /// <summary>
-        /// In manual mode the chosen address and the mode are saved to settings; the auto branch
-        /// below sets the mode flag without calling Save.
+        /// In manual mode the chosen address and the mode are saved to settings; in auto mode
+        /// the mode alone.
         /// </summary>
         private void Save(object sender, RoutedEventArgs e)
         {
@@ -111,6 +111,7 @@ namespace PC8824.Views
                 // "AA-BB-CC" is shown as "AA:BB:CC".
                 MainWindow.window.Mac_Content.Text = AutoModeMacMacList.First().Replace("-", ":");//修改前页面值
                 LogUtils.LogInfo("User Mac save MacAuto");
+                Properties.Settings.Default.Save();
             }
 
             // This text only goes to the log; auto mode lists every offered address, manual mode

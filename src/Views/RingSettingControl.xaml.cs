@@ -64,8 +64,9 @@ namespace PC8824.Views
 
         private void btn_SetTouchToneStatus(object sender, RoutedEventArgs e)
         {
-            // Keyboard presses raise no mouse-down event, so the connection is checked again here.
-            if (SocketUtils.socket_connected)
+            // Keyboard presses raise no mouse-down event, so the connection and the idle phone are
+            // checked again here.
+            if (SocketUtils.socket_connected && ekt_decode.phone_idle)
             {
                 // ismute is read before the send, so the button shows the reverse of the earlier
                 // state: muted before is logged as Enable and shown as ON.

@@ -160,10 +160,11 @@ namespace PC8824.Views
             Stopwatch Stopwatch = new Stopwatch();
             Stopwatch.Start();
 
-            var enum1 = new MMDeviceEnumerator();
+            using var enum1 = new MMDeviceEnumerator();
             foreach (var endpoint in enum1.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active))
             {
                 callPlayList.Add(endpoint.FriendlyName);
+                endpoint.Dispose();
             }
             // Ringtone and call playback get the same list instance.
             AudioSettingControl.RingtoneSources = callPlayList;
@@ -172,10 +173,11 @@ namespace PC8824.Views
 
             //遍历Windows 的媒体输入设备 (麦克风等)
             //调用电话时，录音音频。（电脑接收声音）
-            var eum2 = new MMDeviceEnumerator();
+            using var eum2 = new MMDeviceEnumerator();
             foreach (var endpoint in eum2.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active))
             {
                 callRecordList.Add(endpoint.FriendlyName);
+                endpoint.Dispose();
             }
             AudioSettingControl.CallRecordSources = callRecordList;
             Stopwatch.Stop();

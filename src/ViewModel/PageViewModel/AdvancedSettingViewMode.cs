@@ -5,6 +5,7 @@ using PC8824.Views.Page;
 using GalaSoft.MvvmLight;
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
@@ -52,13 +53,14 @@ namespace PC8824.ViewModel.PageViewModel
         /// <summary>
         /// Each handler is removed before it is added. Removing a handler that is not subscribed
         /// does nothing in C#, so repeated enables never attach Window_PreviewKeyDown twice. The
-        /// chosen state is then saved to user settings.
+        /// dialogs open now are switched too; those built later read the chosen state, which is
+        /// then saved to user settings.
         /// </summary>
         public void KeyboardEvent_CanExecute()
         {
            MainWindow mm = (MainWindow)Application.Current.MainWindow;
-           DialogWindow im = new DialogWindow();
-           ExitAppWindow ex = new ExitAppWindow(MessageBoxInfo.EmptyWindow);
+           DialogWindow[] dialogs = Application.Current.Windows.OfType<DialogWindow>().ToArray();
+           ExitAppWindow[] exitWindows = Application.Current.Windows.OfType<ExitAppWindow>().ToArray();
    
             if (_isKeyboardEvent)
             {
@@ -67,21 +69,21 @@ namespace PC8824.ViewModel.PageViewModel
                 mm.PreviewKeyDown -= ((MainWindow)mm).Window_PreviewKeyDown1;
                 mm.PreviewKeyDown -= mm.Window_PreviewKeyDown;
                 MainWindow.window.PreviewKeyDown -= MainWindow.window.Window_PreviewKeyDown;
-                im.PreviewKeyDown -= im.Window_PreviewKeyDown;
-                ex.PreviewKeyDown -= ex.Window_PreviewKeyDown;
+                foreach (DialogWindow im in dialogs) im.PreviewKeyDown -= im.Window_PreviewKeyDown;
+                foreach (ExitAppWindow ex in exitWindows) ex.PreviewKeyDown -= ex.Window_PreviewKeyDown;
 
                 mm.PreviewKeyDown += mm.Window_PreviewKeyDown;
                 MainWindow.window.PreviewKeyDown += MainWindow.window.Window_PreviewKeyDown;
-                im.PreviewKeyDown += im.Window_PreviewKeyDown;
-                ex.PreviewKeyDown += ex.Window_PreviewKeyDown;
+                foreach (DialogWindow im in dialogs) im.PreviewKeyDown += im.Window_PreviewKeyDown;
+                foreach (ExitAppWindow ex in exitWindows) ex.PreviewKeyDown += ex.Window_PreviewKeyDown;
                 LogUtils.LogInfo("Keyboard shortcuts are enabled");
             }
             else
             {
                 mm.PreviewKeyDown -= mm.Window_PreviewKeyDown;
                 MainWindow.window.PreviewKeyDown -= MainWindow.window.Window_PreviewKeyDown;
-                im.PreviewKeyDown -= im.Window_PreviewKeyDown;
-                ex.PreviewKeyDown -= ex.Window_PreviewKeyDown;
+                foreach (DialogWindow im in dialogs) im.PreviewKeyDown -= im.Window_PreviewKeyDown;
+                foreach (ExitAppWindow ex in exitWindows) ex.PreviewKeyDown -= ex.Window_PreviewKeyDown;
                 mm.PreviewKeyDown += ((MainWindow)mm).Window_PreviewKeyDown1;
                 LogUtils.LogInfo("Keyboard shortcuts are not enabled");
             }

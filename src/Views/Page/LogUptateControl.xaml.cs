@@ -198,6 +198,7 @@ namespace PC8824.Views.Page
 
                     // Create a temporary folder path for storing during the encryption process
                     string tempFolderPath = Path.Combine(Path.GetTempPath(), "TempFolder");
+                    if (Directory.Exists(tempFolderPath)) { Directory.Delete(tempFolderPath, true); }
                     Directory.CreateDirectory(tempFolderPath);
 
                     // Copy the contents of the source folder into the temporary folder
@@ -208,6 +209,7 @@ namespace PC8824.Views.Page
                     EncryptFilesInFolder(tempFolderPath, password);
 
                     string zipFilePath = Path.Combine(targetPath, "PC8824-Log.zip");
+                    if (File.Exists(zipFilePath)) { File.Delete(zipFilePath); }
 
                     // Compress the encrypted temporary folder into a ZIP file
                     ZipFile.CreateFromDirectory(tempFolderPath, zipFilePath);
@@ -244,15 +246,20 @@ namespace PC8824.Views.Page
 
         private static void EncryptFilesInFolder(string folderPath, string password)
         {
-            // Encrypt all TXT and Log files in the specified folder
+            // Encrypt all TXT and Log files in the specified folder, the rotated ".1" ones too
             string[] txtFiles = Directory.GetFiles(folderPath, "*.txt");
             string[] logFiles = Directory.GetFiles(folderPath, "*.log");
+            string[] rotatedFiles = Directory.GetFiles(folderPath, "*.1");
 
             foreach (string filePath in txtFiles)
             {
                 EncryptFile(filePath, password);
             }
             foreach (string filePath in logFiles)
+            {
+                EncryptFile(filePath, password);
+            }
+            foreach (string filePath in rotatedFiles)
             {
                 EncryptFile(filePath, password);
             }
@@ -288,6 +295,8 @@ namespace PC8824.Views.Page
             catch (Exception ex)
             {
                 LogUtils.LogInfo("加密文件时出错: " + ex.Message);
+                // A file left plain must not be zipped: the export stops here.
+                throw;
             }
         }
     }
