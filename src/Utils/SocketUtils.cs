@@ -82,8 +82,18 @@ namespace PC8824.Utils
         public async Task<bool> ConnectServer(String ip, int port)
         {
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            // A domain name resolves to its IPv4 address; an address typed as digits stays as it is.
-            IPAddress address = (await Dns.GetHostAddressesAsync(ip)).First(a => a.AddressFamily == AddressFamily.InterNetwork);
+            IPAddress address;
+            try
+            {
+                // A domain name resolves to its IPv4 address; an address typed as digits stays as it is.
+                address = (await Dns.GetHostAddressesAsync(ip)).First(a => a.AddressFamily == AddressFamily.InterNetwork);
+            }
+            catch (Exception ex)
+            {
+                // A name that does not resolve, or has no IPv4 address, fails like a refused connect.
+                LogUtils.LogInfo("SocketUtils ConnectServer resolve failed: " + ex.Message);
+                return false;
+            }
             IPEndPoint endpoint = new IPEndPoint(address, port);
 
             socket.Bind(new IPEndPoint(IPAddress.Any, 0));
@@ -235,6 +245,7 @@ namespace PC8824.Utils
                                 LogUtils.LogInfo("bytesRead == 0,断开");
                                 //没有数据可读取，释放Socket对象。
                                 socket_connected = false;
+                                IsTureTcpServer = false;
                             }
                             else
                             {

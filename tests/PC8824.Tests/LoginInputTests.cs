@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using PC8824.Utils;
 using Xunit;
 
@@ -30,6 +31,24 @@ namespace PC8824.Tests
         public void RefusesAPortThatIsNotANumberOrOutOfRange(string port)
         {
             Assert.False(UrlVerifyUtils.IsLegalPort(port));
+        }
+
+        /// <summary>
+        /// The login window waits on ConnectServer's answer: an address it cannot connect to must
+        /// give false, not throw. "::1" resolves, without a lookup, to no IPv4 address.
+        /// </summary>
+        [Fact]
+        public async Task AnAddressWithNoIPv4FailsTheConnect()
+        {
+            SocketUtils sockets = SocketUtils.GetInstance();
+            try
+            {
+                Assert.False(await sockets.ConnectServer("::1", 8824));
+            }
+            finally
+            {
+                sockets.Closed();
+            }
         }
     }
 }
