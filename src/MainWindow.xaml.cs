@@ -478,7 +478,8 @@ namespace PC8824
                         String wfile;
                         wfile = midname + 29.ToString() + ".bin";
                         /* 防止出现乱码 */
-                        byte[] filename = Encoding.UTF8.GetBytes(wfile + '\0');
+                        // The full path goes in the system's code page, as the library's other paths do.
+                        byte[] filename = CustomAudioControl.GetDiffAreaCodding(wfile);
                         int type = 1;
 
                         int A1 = GalbevexMedia.Start_PlugIn(filename, type);

@@ -361,7 +361,8 @@ public class ekt_decode
 		if (use_dll_play_file)
 		{
 			GalbevexMedia.StopPlayFileA();
-			byte[] fileName = Encoding.UTF8.GetBytes(filePath + "\0");
+			// The full path goes in the system's code page, as the custom ring paths below do.
+			byte[] fileName = CustomAudioControl.GetDiffAreaCodding(filePath);
 			int result = ((index != 0) ? ((Channel == 0) ? GalbevexMedia.PlayFileA(fileName, MainWindow.ring_interface, looping ? 1 : 0) : GalbevexMedia.PlayFileB(fileName, MainWindow.ring_interface, looping ? 1 : 0)) : ((Channel == 0) ? GalbevexMedia.PlayFileA(fileName, MainWindow.receive_interface, looping ? 1 : 0) : GalbevexMedia.PlayFileB(fileName, MainWindow.receive_interface, looping ? 1 : 0)));
 			if (result < 0)
 			{
@@ -542,7 +543,8 @@ public class ekt_decode
 			if (ringing_cnt >= Constants.ring_scheme_type_cad[ring_cad_sel, ring_scheme_sel, ringing_step])
 			{
 				ringing_cnt = 0;
-				if (++ringing_step >= 4)
+				// Call-back scheme 6 goes on to its steps 4 and 5 (handled above); the rest wrap after 3.
+				if (++ringing_step >= ((ring_cad_sel == 2 && ring_scheme_sel == 6) ? 6 : 4))
 				{
 					ringing_step = 0;
 				}
@@ -1437,10 +1439,10 @@ public class ekt_decode
 		int column = ch_string[3] & 0xF;
 		if ((ch_string[3] & 0x10) == 16)
 		{
-			for (; column < 16; column++)
+			for (int i = column; i < 16; i++)
 			{
-				chinese_lcd_buff[row, column] = 32;
-				lcd_buff[row, column] = 32;
+				chinese_lcd_buff[row, i] = 32;
+				lcd_buff[row, i] = 32;
 			}
 			chinese_type[row] = byte.MaxValue;
 			lcd_update = true;
@@ -2245,7 +2247,7 @@ public class ekt_decode
 			ring_type_selection(cmd2);
 			break;
 		case 5:
-			if (cmd2 < 9)
+			if (cmd2 < 10)
 			{
 				ring_scheme_sel = cmd2;
 				LogUtils.LogInfo("RingScheme:" + ring_scheme_sel.ToString("D1"));

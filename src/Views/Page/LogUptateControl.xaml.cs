@@ -79,9 +79,10 @@ namespace PC8824.Views.Page
             long fileSize = new FileInfo(destinationArchivePath).Length;
             LogUtils.LogInfo("传输文件大小为" + (fileSize / 1024).ToString() + "KB");
 
+            CustomMessageBox? customMessageBox = null;
             try
             {
-                CustomMessageBox customMessageBox = new CustomMessageBox();
+                customMessageBox = new CustomMessageBox();
                 string displayMessage = "Upload_Before";
                 await customMessageBox.ShowAsync(displayMessage);
 
@@ -93,6 +94,8 @@ namespace PC8824.Views.Page
             catch (Exception ex)
             {
                 LogUtils.LogInfo("文件上传失败：" + ex.Message);
+                // The uploading box closes itself only on success.
+                customMessageBox?.Close();
                 StringUtils.ToastShow((string)FindResource("File_Update_Fail"));
             }
         }
