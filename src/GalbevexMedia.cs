@@ -157,8 +157,8 @@ namespace PC8824
             }                     
             // The echo suppressor is always started and denoise always stopped, whatever the
             // settings say.
-            int result01 = GalbevexMedia.Start_Echo_Suppressor(1.2);
-            int result02 = GalbevexMedia.Stop_DeNoise();
+            GalbevexMedia.Start_Echo_Suppressor(1.2);
+            GalbevexMedia.Stop_DeNoise();
 
         }
 
@@ -184,11 +184,11 @@ namespace PC8824
             Param.Payload_Type = (CODEC_TYPE)codec;
             Param.Max_PKL_Cnt = 300;
 
-            int result = GalbevexMedia.Init_RTP_Audio(Param, ip);
+            GalbevexMedia.Init_RTP_Audio(Param, ip);
             // Only 255 starts the session. Any other value leaves it initialized but idle.
             if (enable == 255)
             {
-                result = GalbevexMedia.Start_RTP_Audio_Session();
+                GalbevexMedia.Start_RTP_Audio_Session();
             }
         }
     }

@@ -1131,17 +1131,12 @@ public class ekt_decode
 			}
 			LogUtils.LogInfo("Stop RTP");
 			byte[] recordBuffer = new byte[100];
-			int recordLength = Array.IndexOf(recordBuffer, (byte)0);
-			Encoding gb2312 = Encoding.GetEncoding("GB2312");
 			byte[] sessionBuffer = new byte[100];
-			int sessionLength = Array.IndexOf(sessionBuffer, (byte)0);
 			GalbevexMedia.Disable_RTP_Record(recordBuffer);
 			GalbevexMedia.Stop_RTP_Audio_Session(sessionBuffer);
 			rtp_temp_port = 0;
 			rtp_temp_ip = "";
 			FileOperatorUtils.delectMinWavFile();
-			_ = gb2312.GetString(recordBuffer, 0, recordLength);
-			_ = gb2312.GetString(sessionBuffer, 0, sessionLength);
 			LogUtils.LogInfo("Stop RTP Done.");
 		}
 		else if (tone_id == 16)
@@ -1264,12 +1259,8 @@ public class ekt_decode
 		{
 			LogUtils.LogInfo("Stop RTP!");
 			byte[] recordBuffer = new byte[100];
-			int recordLength = Array.IndexOf(recordBuffer, (byte)0);
-			_ = (int)GalbevexMedia.Disable_RTP_Record(recordBuffer);
-			Encoding gb2312 = Encoding.GetEncoding("GB2312");
-			_ = gb2312.GetString(recordBuffer, 0, recordLength);
+			GalbevexMedia.Disable_RTP_Record(recordBuffer);
 			GalbevexMedia.Stop_RTP_Audio_Session(recordBuffer);
-			_ = gb2312.GetString(recordBuffer, 0, recordLength);
 			rtp_temp_port = 0;
 			rtp_temp_ip = "";
 		}
@@ -1743,8 +1734,8 @@ public class ekt_decode
 				no_answer_cnt = 0;
 				no_answer_temp = 0;
 				EventBus.post(new EventMessage(EventType.LossCall, 0));
-				_ = (int)GalbevexMedia.Set_Play_Volume(0, (int)(0.8 * (double)RingSettingControl.MircoVolume_1));
-				_ = (int)GalbevexMedia.Set_Play_Volume(1, RingSettingControl.MircoVolume_1);
+				GalbevexMedia.Set_Play_Volume(0, (int)(0.8 * RingSettingControl.MircoVolume_1));
+				GalbevexMedia.Set_Play_Volume(1, RingSettingControl.MircoVolume_1);
 				GalbevexMedia.StopPlayFileA();
 				if (!moh_flag)
 				{
@@ -1763,8 +1754,8 @@ public class ekt_decode
 				no_answer_temp = 0;
 				if (!receiver_in_play)
 				{
-					_ = (int)GalbevexMedia.Set_Play_Volume(2, RingSettingControl.RingVolume_1);
-					_ = (int)GalbevexMedia.Set_Play_Volume(4, RingSettingControl.RingVolume_1);
+					GalbevexMedia.Set_Play_Volume(2, RingSettingControl.RingVolume_1);
+					GalbevexMedia.Set_Play_Volume(4, RingSettingControl.RingVolume_1);
 					if (!ext_ring_flag)
 					{
 						GalbevexMedia.StopPlayFileA();
@@ -1942,7 +1933,7 @@ public class ekt_decode
 		LogUtils.LogInfo(message);
 	}
 
-	private static void gain_level_proc(byte cnd1, byte cmd2)
+	private static void gain_level_proc(byte cmd1, byte cmd2)
 	{
 	}
 
@@ -2088,8 +2079,8 @@ public class ekt_decode
 			{
 				StringUtils.CheckFileExistence(CustomAudioControl.ICMMusic);
 				LogUtils.LogInfo("Play customize ICM ring " + CustomAudioControl.ICMMusic);
-				byte[] diffAreaCodding2 = CustomAudioControl.GetDiffAreaCodding(CustomAudioControl.ICMMusic);
-				_ = GalbevexMedia.PlayFileB(diffAreaCodding2, MainWindow.receive_interface, 1);
+				byte[] diffAreaCodding = CustomAudioControl.GetDiffAreaCodding(CustomAudioControl.ICMMusic);
+				GalbevexMedia.PlayFileB(diffAreaCodding, MainWindow.receive_interface, 1);
 				ringing_flag = false;
 			}
 			else if (ring_type_sel < 8 && ring_scheme_sel < 10)
@@ -2445,10 +2436,7 @@ public class ekt_decode
 		{
 			hour = ((ccb_time[0] % 12 == 0) ? 12 : (ccb_time[0] % 12));
 		}
-		string prefix = line2_str;
-		string hourText = prefix + string.Format("{0,2}", hour) + ":";
-		int minute = ccb_time[1];
-		line2_str = hourText + minute.ToString("D2");
+		line2_str += string.Format("{0,2}", hour) + ":" + ccb_time[1].ToString("D2");
 	}
 
 	public static List<string> GetMediaOutDev()

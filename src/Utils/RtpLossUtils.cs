@@ -27,10 +27,9 @@ namespace PC8824.Utils
         {
 
             STATUS status = new STATUS();
-            int ret = GalbevexMedia.Get_Status(ref status);
+            GalbevexMedia.Get_Status(ref status);
             talking=status.RTP_Talking.ToString();
-            string rtpLossValue = status.Rx_Rate.ToString();
-            return rtpLossValue;
+            return status.Rx_Rate.ToString();
 
         }
         /// <summary>
