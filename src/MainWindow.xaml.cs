@@ -116,9 +116,9 @@ namespace PC8824
                     {
                         // The reply must hold a colon: the part before it fills the IP box and the
                         // part after fills the port box.
-                        string[] str = message.Split(":",StringSplitOptions.None);
-                        window.ip_Content.Text = str[0];
-                        window.port_Content.Text = str[1];
+                        string[] address = message.Split(":",StringSplitOptions.None);
+                        window.ip_Content.Text = address[0];
+                        window.port_Content.Text = address[1];
                         /* 如果内存中有值，直接连接 */
                         loginViewModel.ButtonFunc(LoginButtonType.Connect);
                         LogUtils.LogInfo("PNP Function Success!");
@@ -196,26 +196,26 @@ namespace PC8824
             if (e.LeftButton == MouseButtonState.Pressed)
                 this.DragMove();
         }
-        private int i = 0;
+        private int titleBarClicks = 0;
         /// <summary>
         /// Counts clicks; a second click within 300 ms is handled as a double click, and the timer
         /// resets the count otherwise.
         /// </summary>
         private void TitleBar_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            i++;
+            titleBarClicks++;
             var timer = new DispatcherTimer();
             timer.Interval = new TimeSpan(0, 0, 0, 0, 300);
             timer.Tick += (s, e1) =>
             {
                 timer.IsEnabled = false;
-                i = 0;
+                titleBarClicks = 0;
             };
             timer.IsEnabled = true;
-            if (i % 2 == 0)
+            if (titleBarClicks % 2 == 0)
             {
                 timer.IsEnabled = false;
-                i = 0;
+                titleBarClicks = 0;
                 this.WindowState = (this.WindowState == WindowState.Maximized) ? WindowState.Normal : WindowState.Normal;
             }
         }
@@ -277,8 +277,8 @@ namespace PC8824
             // shuts down at once.
             if (SocketUtils.socket != null)
             {
-                var title = new ExitAppWindow(MessageBoxInfo.ExitWindow);
-                title.Show();
+                var exitWindow = new ExitAppWindow(MessageBoxInfo.ExitWindow);
+                exitWindow.Show();
             }
             else
             {
@@ -300,8 +300,8 @@ namespace PC8824
             {
                 if (SocketUtils.socket == null)
                 {
-                    var title = new ExitAppWindow(MessageBoxInfo.ReconnectWindow);
-                    title.Show();
+                    var reconnectWindow = new ExitAppWindow(MessageBoxInfo.ReconnectWindow);
+                    reconnectWindow.Show();
                 }
                 else
                 {
@@ -413,11 +413,8 @@ namespace PC8824
                         bitmapImage.EndInit();
 
                         Btn_Record_Light.Icon = bitmapImage;
-                        byte[] A1 = new byte[1000]; /* for ppp only , not used at present */
-                        int len1 = Array.IndexOf<byte>(A1, 0);
-                        var gb2312Encoding = Encoding.GetEncoding("GB2312");
-                        int A0 = (int)GalbevexMedia.Disable_RTP_Record(A1);
-                        string result1 = gb2312Encoding.GetString(A1, 0, len1);
+                        byte[] recordFile = new byte[1000]; /* for ppp only , not used at present */
+                        GalbevexMedia.Disable_RTP_Record(recordFile);
                         RecordStatus = false;
                     }
                 }
@@ -474,15 +471,13 @@ namespace PC8824
 
                         // Mute starts the plug-in with ring\EKTWAV29.bin in the program's folder
                         // and type 1; unmute stops it.
-                        string midname = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ring", "EKTWAV");
-                        String wfile;
-                        wfile = midname + 29.ToString() + ".bin";
+                        string wfile = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ring", "EKTWAV29.bin");
                         /* 防止出现乱码 */
                         // The full path goes in the system's code page, as the library's other paths do.
                         byte[] filename = CustomAudioControl.GetDiffAreaCodding(wfile);
                         int type = 1;
 
-                        int A1 = GalbevexMedia.Start_PlugIn(filename, type);
+                        GalbevexMedia.Start_PlugIn(filename, type);
                         MuteStatus = true;
                     }
                     else
@@ -648,10 +643,10 @@ namespace PC8824
             }
             else
             {
-                PreviewKeyDown += new KeyEventHandler(Window_PreviewKeyDown1);
+                PreviewKeyDown += new KeyEventHandler(Window_PreviewKeyDownNoShortcuts);
             }
         }
-        public void Window_PreviewKeyDown1(object sender, KeyEventArgs e)
+        public void Window_PreviewKeyDownNoShortcuts(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Enter || e.Key == Key.Space)
             {

@@ -10,7 +10,6 @@ using System.Windows.Media.Animation;
 using System.Timers;
 using PC8824.Utils;
 using PC8824.Themes;
-using System.Media;
 using System.Windows.Media;
 using NAudio.CoreAudioApi;
 namespace PC8824.ViewModel
@@ -174,9 +173,9 @@ namespace PC8824.ViewModel
                     break;
                 // Zero is key 26 (16 + 10) and demo type 10, but RFC 2833 event 0.
                 case DigitButton.zero:
-                    bool result = ekt_decode.put_key_data(16 + 10);
+                    bool zeroQueued = ekt_decode.put_key_data(16 + 10);
                     ekt_decode.demo_type_sel(10);
-                    if (result == true)
+                    if (zeroQueued)
                     {
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                         SendRFC2833(0);
@@ -184,9 +183,9 @@ namespace PC8824.ViewModel
                     break;
                 // Key 27 and demo type 11, sent as RFC 2833 event 10, the star event.
                 case DigitButton.star:
-                    bool result1 = ekt_decode.put_key_data(16 + 11);
+                    bool starQueued = ekt_decode.put_key_data(16 + 11);
                     ekt_decode.demo_type_sel(11);
-                    if (result1 == true)
+                    if (starQueued)
                     {
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                         SendRFC2833(10);
@@ -194,9 +193,9 @@ namespace PC8824.ViewModel
                     break;
                 // Key 28 and demo type 12, sent as RFC 2833 event 11.
                 case DigitButton.jing:
-                    bool result2 = ekt_decode.put_key_data(16 + 12);
+                    bool jingQueued = ekt_decode.put_key_data(16 + 12);
                     ekt_decode.demo_type_sel(12);
-                    if (result2 == true)
+                    if (jingQueued)
                     {
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                         SendRFC2833(11);
@@ -204,45 +203,37 @@ namespace PC8824.ViewModel
                     break;
                 // f1 to f3 are keys 82 to 84 (32 + 50..52) and send no in-call digit.
                 case DigitButton.f1:
-                    bool result3 = ekt_decode.put_key_data(32 + 50);
-                    if (result3 == true)
+                    if (ekt_decode.put_key_data(32 + 50))
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                     break;
                 case DigitButton.f2:
-                    bool result4 = ekt_decode.put_key_data(32 + 51);
-                    if (result4 == true)
+                    if (ekt_decode.put_key_data(32 + 51))
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                     break;
                 case DigitButton.f3:
-                    bool result5 = ekt_decode.put_key_data(32 + 52);
-                    if (result5 == true)
+                    if (ekt_decode.put_key_data(32 + 52))
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                     break;
                 // Key 71 (32 + 39), the same code the keyboard microphone path sends as 16 + 55.
                 case DigitButton.microphone:
-                    bool result6 = ekt_decode.put_key_data(32 + 39);
-                    if (result6 == true)
+                    if (ekt_decode.put_key_data(32 + 39))
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                     break;
                 // Navigation keys are 96 to 99 (80 + 16..19).
                 case DigitButton.top:
-                    bool result7 = ekt_decode.put_key_data(80 + 16);
-                    if (result7 == true)
+                    if (ekt_decode.put_key_data(80 + 16))
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                     break;
                 case DigitButton.below:
-                    bool result8 = ekt_decode.put_key_data(80 + 17);
-                    if (result8 == true)
+                    if (ekt_decode.put_key_data(80 + 17))
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                     break;
                 case DigitButton.left:
-                    bool result9 = ekt_decode.put_key_data(80+ 18);
-                    if (result9 == true)
+                    if (ekt_decode.put_key_data(80 + 18))
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                     break;
                 case DigitButton.right:
-                    bool result10 = ekt_decode.put_key_data(80 + 19);
-                    if (result10 == true)
+                    if (ekt_decode.put_key_data(80 + 19))
                         PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                     break;
                 default:
@@ -253,113 +244,113 @@ namespace PC8824.ViewModel
             {
                 clickCount++;
                 isExecuting = true;
-                bool result5 = false;
+                bool queued = false;
                 switch (button)
                 {
                     // Dss_1 to Dss_15 map to 33 to 47 and Dss_16 to Dss_24 map to 49 to 57. Code
                     // 48 is not sent by any button here.
                     case DigitButton.Dss_1:
-                        result5 = ekt_decode.put_key_data(33);
+                        queued = ekt_decode.put_key_data(33);
                         break;
                     case DigitButton.Dss_2:
-                        result5 = ekt_decode.put_key_data(34);
+                        queued = ekt_decode.put_key_data(34);
                         break;
                     case DigitButton.Dss_3:
-                        result5 = ekt_decode.put_key_data(35);
+                        queued = ekt_decode.put_key_data(35);
                         break;
                     case DigitButton.Dss_4:
-                        result5 = ekt_decode.put_key_data(36);
+                        queued = ekt_decode.put_key_data(36);
                         break;
                     case DigitButton.Dss_5:
-                        result5 = ekt_decode.put_key_data(37);
+                        queued = ekt_decode.put_key_data(37);
                         break;
                     case DigitButton.Dss_6:
-                        result5 = ekt_decode.put_key_data(38);
+                        queued = ekt_decode.put_key_data(38);
                         break;
                     case DigitButton.Dss_7:
-                        result5 = ekt_decode.put_key_data(39);
+                        queued = ekt_decode.put_key_data(39);
                         break;
                     case DigitButton.Dss_8:
-                        result5 = ekt_decode.put_key_data(40);
+                        queued = ekt_decode.put_key_data(40);
                         break;
                     case DigitButton.Dss_9:
-                        result5 = ekt_decode.put_key_data(41);
+                        queued = ekt_decode.put_key_data(41);
                         break;
                     case DigitButton.Dss_10:
-                        result5 = ekt_decode.put_key_data(42);
+                        queued = ekt_decode.put_key_data(42);
                         break;
                     case DigitButton.Dss_11:
-                        result5 = ekt_decode.put_key_data(43);
+                        queued = ekt_decode.put_key_data(43);
                         break;
                     case DigitButton.Dss_12:
-                        result5 = ekt_decode.put_key_data(44);
+                        queued = ekt_decode.put_key_data(44);
                         break;
                     case DigitButton.Dss_13:
-                        result5 = ekt_decode.put_key_data(45);
+                        queued = ekt_decode.put_key_data(45);
                         break;
                     case DigitButton.Dss_14:
-                        result5 = ekt_decode.put_key_data(46);
+                        queued = ekt_decode.put_key_data(46);
                         break;
                     case DigitButton.Dss_15:
-                        result5 = ekt_decode.put_key_data(47);
+                        queued = ekt_decode.put_key_data(47);
                         break;
                     case DigitButton.Dss_16:
-                        result5 = ekt_decode.put_key_data(49);
+                        queued = ekt_decode.put_key_data(49);
                         break;
                     case DigitButton.Dss_17:
-                        result5 = ekt_decode.put_key_data(50);
+                        queued = ekt_decode.put_key_data(50);
                         break;
                     case DigitButton.Dss_18:
-                        result5 = ekt_decode.put_key_data(51);
+                        queued = ekt_decode.put_key_data(51);
                         break;
                     case DigitButton.Dss_19:
-                        result5 = ekt_decode.put_key_data(52);
+                        queued = ekt_decode.put_key_data(52);
                         break;
                     case DigitButton.Dss_20:
-                        result5 = ekt_decode.put_key_data(53);
+                        queued = ekt_decode.put_key_data(53);
                         break;
                     case DigitButton.Dss_21:
-                        result5 = ekt_decode.put_key_data(54);
+                        queued = ekt_decode.put_key_data(54);
                         break;
                     case DigitButton.Dss_22:
-                        result5 = ekt_decode.put_key_data(55);
+                        queued = ekt_decode.put_key_data(55);
                         break;
                     case DigitButton.Dss_23:
-                        result5 = ekt_decode.put_key_data(56);
+                        queued = ekt_decode.put_key_data(56);
                         break;
                     case DigitButton.Dss_24:
-                        result5 = ekt_decode.put_key_data(57);
+                        queued = ekt_decode.put_key_data(57);
                         break;
                     // Ring also selects demo type 13. Retain below selects 255.
                     case DigitButton.ring:
-                        result5 = ekt_decode.put_key_data(101);
+                        queued = ekt_decode.put_key_data(101);
                         ekt_decode.demo_type_sel(13);
                         break;
                     case DigitButton.follow:
-                        result5 = ekt_decode.put_key_data(102);
+                        queued = ekt_decode.put_key_data(102);
                         break;
                     case DigitButton.page:
-                        result5 = ekt_decode.put_key_data(75);
+                        queued = ekt_decode.put_key_data(75);
                         break;
                     case DigitButton.temporaryLeave:
-                        result5 = ekt_decode.put_key_data(76);
+                        queued = ekt_decode.put_key_data(76);
                         break;
                     case DigitButton.function:
-                        result5 = ekt_decode.put_key_data(67);
+                        queued = ekt_decode.put_key_data(67);
                         break;
                     case DigitButton.retain:
-                        result5 = ekt_decode.put_key_data(69);
+                        queued = ekt_decode.put_key_data(69);
                         ekt_decode.demo_type_sel(255);
                         LogUtils.LogInfo("点击了保留键");
                         break;
                     case DigitButton.recall:
-                        result5 = ekt_decode.put_key_data(77);
+                        queued = ekt_decode.put_key_data(77);
                         break;
                     case DigitButton.ok:
-                        result5 = ekt_decode.put_key_data(100);
+                        queued = ekt_decode.put_key_data(100);
                         break;
                 }
-                if (result5)
+                if (queued)
                 {
                     PreAudioUtils.ButtonFunction(PreAudioUtils.playerAudio, PreAudioUtils.ismute);
                 }
@@ -375,9 +366,9 @@ namespace PC8824.ViewModel
         /// </summary>
         public static void SwitchMircoStatus()
         {
-            System.Windows.Media.ImageBrush _image = (System.Windows.Media.ImageBrush)((Window)(Application.Current.MainWindow)).FindName("backgroundImage");
-            ButtonEx mircoStatusRecord = (ButtonEx)((Window)(Application.Current.MainWindow)).FindName("Btn_Record_Light");
-            ButtonEx mircoStatusMute = (ButtonEx)((Window)(Application.Current.MainWindow)).FindName("Btn_Mute_Light");
+            System.Windows.Media.ImageBrush _image = (System.Windows.Media.ImageBrush)Application.Current.MainWindow.FindName("backgroundImage");
+            ButtonEx mircoStatusRecord = (ButtonEx)Application.Current.MainWindow.FindName("Btn_Record_Light");
+            ButtonEx mircoStatusMute = (ButtonEx)Application.Current.MainWindow.FindName("Btn_Mute_Light");
             if (SocketUtils.socket_connected)
             {
                 if (ekt_decode.green_handset == false)
@@ -394,9 +385,8 @@ namespace PC8824.ViewModel
                     GalbevexMedia.Stop_PlugIn();
                     // Disable_RTP_Record is given a NUL-terminated UTF-8 buffer: a space followed
                     // by '\0', 2 bytes.
-                    string str = " ";
-                    byte[] array1 = System.Text.Encoding.UTF8.GetBytes(str + "\0");
-                    var result = GalbevexMedia.Disable_RTP_Record(array1);
+                    byte[] recordFile = System.Text.Encoding.UTF8.GetBytes(" \0");
+                    GalbevexMedia.Disable_RTP_Record(recordFile);
                 }
                 // All three flags mirror green_handset, so they are set to the same value after
                 // each call.
@@ -505,7 +495,7 @@ namespace PC8824.ViewModel
         {
             if (ekt_decode.RFC2833 == 1)
             {
-                var ab = GalbevexMedia.Send_Dig_2833(dit);
+                GalbevexMedia.Send_Dig_2833(dit);
             }
         }
 

@@ -58,33 +58,33 @@ namespace PC8824.ViewModel.PageViewModel
         /// </summary>
         public void KeyboardEvent_CanExecute()
         {
-           MainWindow mm = (MainWindow)Application.Current.MainWindow;
+           MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
            DialogWindow[] dialogs = Application.Current.Windows.OfType<DialogWindow>().ToArray();
            ExitAppWindow[] exitWindows = Application.Current.Windows.OfType<ExitAppWindow>().ToArray();
    
             if (_isKeyboardEvent)
             {
-                // When enabled, the fallback handler Window_PreviewKeyDown1 must be detached so
-                // the two main-window handlers do not both run.
-                mm.PreviewKeyDown -= ((MainWindow)mm).Window_PreviewKeyDown1;
-                mm.PreviewKeyDown -= mm.Window_PreviewKeyDown;
+                // When enabled, the fallback handler Window_PreviewKeyDownNoShortcuts must be
+                // detached so the two main-window handlers do not both run.
+                mainWindow.PreviewKeyDown -= mainWindow.Window_PreviewKeyDownNoShortcuts;
+                mainWindow.PreviewKeyDown -= mainWindow.Window_PreviewKeyDown;
                 MainWindow.window.PreviewKeyDown -= MainWindow.window.Window_PreviewKeyDown;
-                foreach (DialogWindow im in dialogs) im.PreviewKeyDown -= im.Window_PreviewKeyDown;
-                foreach (ExitAppWindow ex in exitWindows) ex.PreviewKeyDown -= ex.Window_PreviewKeyDown;
+                foreach (DialogWindow dialog in dialogs) dialog.PreviewKeyDown -= dialog.Window_PreviewKeyDown;
+                foreach (ExitAppWindow exitWindow in exitWindows) exitWindow.PreviewKeyDown -= exitWindow.Window_PreviewKeyDown;
 
-                mm.PreviewKeyDown += mm.Window_PreviewKeyDown;
+                mainWindow.PreviewKeyDown += mainWindow.Window_PreviewKeyDown;
                 MainWindow.window.PreviewKeyDown += MainWindow.window.Window_PreviewKeyDown;
-                foreach (DialogWindow im in dialogs) im.PreviewKeyDown += im.Window_PreviewKeyDown;
-                foreach (ExitAppWindow ex in exitWindows) ex.PreviewKeyDown += ex.Window_PreviewKeyDown;
+                foreach (DialogWindow dialog in dialogs) dialog.PreviewKeyDown += dialog.Window_PreviewKeyDown;
+                foreach (ExitAppWindow exitWindow in exitWindows) exitWindow.PreviewKeyDown += exitWindow.Window_PreviewKeyDown;
                 LogUtils.LogInfo("Keyboard shortcuts are enabled");
             }
             else
             {
-                mm.PreviewKeyDown -= mm.Window_PreviewKeyDown;
+                mainWindow.PreviewKeyDown -= mainWindow.Window_PreviewKeyDown;
                 MainWindow.window.PreviewKeyDown -= MainWindow.window.Window_PreviewKeyDown;
-                foreach (DialogWindow im in dialogs) im.PreviewKeyDown -= im.Window_PreviewKeyDown;
-                foreach (ExitAppWindow ex in exitWindows) ex.PreviewKeyDown -= ex.Window_PreviewKeyDown;
-                mm.PreviewKeyDown += ((MainWindow)mm).Window_PreviewKeyDown1;
+                foreach (DialogWindow dialog in dialogs) dialog.PreviewKeyDown -= dialog.Window_PreviewKeyDown;
+                foreach (ExitAppWindow exitWindow in exitWindows) exitWindow.PreviewKeyDown -= exitWindow.Window_PreviewKeyDown;
+                mainWindow.PreviewKeyDown += mainWindow.Window_PreviewKeyDownNoShortcuts;
                 LogUtils.LogInfo("Keyboard shortcuts are not enabled");
             }
             Properties.Settings.Default.Keyboard_Events =_isKeyboardEvent;
