@@ -101,9 +101,9 @@ namespace PC8824
             GlobalContext.Properties["LogFilePath"] = logfile;
             // Read from the program's folder, whatever folder it was started in.
             XmlConfigurator.Configure(new System.IO.FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
-            byte[] ss = CustomAudioControl.GetDiffAreaCodding(logPath);
+            byte[] logPathBytes = CustomAudioControl.GetDiffAreaCodding(logPath);
             //该用c，c++传过去，避免出现编码不一致问题
-            GalbevexMedia.Set_Log_Path(ss);
+            GalbevexMedia.Set_Log_Path(logPathBytes);
             //清理文件夹之前的日志文件
             FileOperatorUtils.DeleteFilesWithSuffix(logPath, "2");
         }
@@ -156,7 +156,7 @@ namespace PC8824
                     Directory.CreateDirectory(currentFolderPath);
                     LogUtils.Log("RecordPath Folder created successfully！");
                     byte[] currentRec = CustomAudioControl.GetDiffAreaCodding(currentFolderPath);
-                    int res = GalbevexMedia.Set_RTP_Record_Path(currentRec);
+                    GalbevexMedia.Set_RTP_Record_Path(currentRec);
                     //并且将新的录制文件夹路径赋值给录制窗口
                     RecordSettingControl.RecordFilePath = currentFolderPath;
                 }
@@ -167,12 +167,12 @@ namespace PC8824
             }
             else
             {
-                string tercePath = Settings.Default.Record_Path;
+                string recordPath = Settings.Default.Record_Path;
                 //Convert GBK Data
-                byte[] endata = CustomAudioControl.GetDiffAreaCodding(tercePath);
-                GalbevexMedia.Set_RTP_Record_Path(endata);
+                byte[] recordPathBytes = CustomAudioControl.GetDiffAreaCodding(recordPath);
+                GalbevexMedia.Set_RTP_Record_Path(recordPathBytes);
                 //将路径赋值
-                RecordSettingControl.RecordFilePath = tercePath;
+                RecordSettingControl.RecordFilePath = recordPath;
             }
         }
         private void LoadLanguage()
@@ -182,15 +182,15 @@ namespace PC8824
             if (Settings.Default.Language == "")
             {
                 string currentLanguge = StringUtils.GetCurrentSystemLanguage();
-                string temp = currentLanguge switch
+                string language = currentLanguge switch
                 {
                     "zh-CN" => "Chinese-cn",
                     "zh-TW" => "Chinese-tw",
                     "en-US" => "English",
                     _ => "Chinese-tw",
                 };
-                ChangeLanguage(temp);
-                Settings.Default.Language = temp;
+                ChangeLanguage(language);
+                Settings.Default.Language = language;
                 Settings.Default.Save();
             }
             else ChangeInfo.Service.ChangeLanguagePublish(Settings.Default.Language);

@@ -29,8 +29,8 @@ namespace PC8824.Utils
         /// </summary>
         public static void Send_TouchTone()
         {
-            var keys2 = new[] { 67, 28, 17 };
-            foreach (var key in keys2)
+            var keys = new[] { 67, 28, 17 };
+            foreach (var key in keys)
             {
                 ekt_decode.put_key_data(key);
             }

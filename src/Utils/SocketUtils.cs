@@ -190,7 +190,7 @@ namespace PC8824.Utils
                 {
                     send_packet_cnt++;
                     LogUtils.LogInfo("Will send packet:" + send_packet_cnt);
-                    IAsyncResult SendResult = socket.BeginSend(DataToSend, 0, DataToSend.Length, SocketFlags.None, new AsyncCallback(SendCallback), socket);
+                    socket.BeginSend(DataToSend, 0, DataToSend.Length, SocketFlags.None, new AsyncCallback(SendCallback), socket);
 
                     return true;
 
@@ -269,12 +269,11 @@ namespace PC8824.Utils
                                         int this_temp_len = command.Length + 1;
                                         this_proc_len += this_temp_len;
                                         LogUtils.LogInfo("Enqueue Json len:" + this_temp_len + "\tTotal len:" + this_proc_len);
-                                        MessageModel? fanstustr = JsonConvert.DeserializeObject<MessageModel>(command);
-                                        if (fanstustr != null)
+                                        MessageModel? message = JsonConvert.DeserializeObject<MessageModel>(command);
+                                        if (message != null)
                                         {
-                                            Constants.messageQueue.Add(fanstustr);
-                                            String comm_log = "接收->";
-                                            LogUtils.LogInfo(comm_log + $"接收到主机的的第{++ReceivedPacketCount}包：" + fanstustr.evt);
+                                            Constants.messageQueue.Add(message);
+                                            LogUtils.LogInfo($"接收->接收到主机的的第{++ReceivedPacketCount}包：" + message.evt);
                                         }
 
                                     };
@@ -320,7 +319,7 @@ namespace PC8824.Utils
 
         public static void ChangeButtonName()
         {
-            int fs_ret = GalbevexMedia.StopPlayFileA();
+            GalbevexMedia.StopPlayFileA();
             ekt_decode.ClearLedStateInCommand();
             ekt_decode.ringing_flag = false;
             ekt_decode.moh_flag = false;
@@ -359,7 +358,7 @@ namespace PC8824.Utils
 
                     if (socketUtils != null)
                     {
-                        socketUtils!.Closed();
+                        socketUtils.Closed();
                         socket_connected = false;
                     }
 
@@ -411,14 +410,14 @@ namespace PC8824.Utils
             else
             {
                 String data_combine = encode_info_data(data_len, extra_data);
-                MessageModel fanstustr = new MessageModel();
-                fanstustr.evt = event_str;
-                fanstustr.info = data_combine;
+                MessageModel message = new MessageModel();
+                message.evt = event_str;
+                message.info = data_combine;
 
-                string jj = JsonConvert.SerializeObject(fanstustr);
+                string json = JsonConvert.SerializeObject(message);
 
-                SendMessage(jj);
-                LogUtils.LogInfo("Client say:\n" + jj + "\n");
+                SendMessage(json);
+                LogUtils.LogInfo("Client say:\n" + json + "\n");
                 return true;
             }
         }
@@ -444,8 +443,7 @@ namespace PC8824.Utils
 
                         LogUtils.LogInfo(msg);
 
-                        String comm_log = "处理->";
-                        LogUtils.LogInfo(comm_log + $"处理主机的的第{++cnt}包：" + msgbuff.evt);
+                        LogUtils.LogInfo($"处理->处理主机的的第{++cnt}包：" + msgbuff.evt);
 
                         #region Protocol Decode
                         byte[]? privatedecode = null;
@@ -549,8 +547,8 @@ namespace PC8824.Utils
                             {
                                 if (decode_len >= 4)
                                 {
-                                    int rtp_size = (privatedecode[2]) | (privatedecode[3] << 8);
-                                    ekt_decode.tsi_local_play(rtp_size);
+                                    int tone_id = privatedecode[2] | (privatedecode[3] << 8);
+                                    ekt_decode.tsi_local_play(tone_id);
                                 }
                             }
                             else
