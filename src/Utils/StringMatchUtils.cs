@@ -21,9 +21,9 @@ namespace PC8824.Utils
     {
         #region ----- NAudio设备与外包DLL设备的扬声器和接听器匹配 -----
 
-        public static int[] c = new int[20]; //记录音频播放设备匹配的最大相似度索引
+        public static int[] matches = new int[20]; //记录音频播放设备匹配的最大相似度索引
         public static int[] indexTable = new int[20]; //音频播放设备的索引表
-        public static int[] cOut = new int[20]; //记录收音设备匹配的最大相似度索引
+        public static int[] matchesOut = new int[20]; //记录收音设备匹配的最大相似度索引
         public static int[] indexTableOut = new int[20]; //收音设备的索引表
         public static string? CallPlay_Volume, Record_Volume;//获取外放和收音设备列表
 
@@ -37,17 +37,17 @@ namespace PC8824.Utils
                 List<string> CallPlayName = new List<string>(CallPlay_Volume.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
           
                 AddDllSystemDefault(CallPlayName);
-                AmudiaToWaibao(InputDevice, CallPlayName);
-                String ndi = "";
-                InputDevice.ForEach(num => {
-                    ndi += num + "\t";
+                MatchNAudioToDll(InputDevice, CallPlayName);
+                String naudioNames = "";
+                InputDevice.ForEach(name => {
+                    naudioNames += name + "\t";
                 });
-                LogUtils.LogInfo("NAudio Radio Equipment is:" + ndi);
-                String ndd = "";
-                CallPlayName.ForEach(num => {
-                    ndd += num + "\t";
+                LogUtils.LogInfo("NAudio Radio Equipment is:" + naudioNames);
+                String dllNames = "";
+                CallPlayName.ForEach(name => {
+                    dllNames += name + "\t";
                 });
-                LogUtils.LogInfo("DLL Radio Equipment is:" + ndd);
+                LogUtils.LogInfo("DLL Radio Equipment is:" + dllNames);
             }
             else
             {
@@ -55,17 +55,17 @@ namespace PC8824.Utils
             }
         }
 
-        public static void AmudiaToWaibao(List<string> list1, List<string> list2)
+        public static void MatchNAudioToDll(List<string> list1, List<string> list2)
         {
             // Two slots a device: the tables grow when the list has more than ten.
-            if (c.Length < 2 * list1.Count)
+            if (matches.Length < 2 * list1.Count)
             {
-                c = new int[2 * list1.Count];
+                matches = new int[2 * list1.Count];
                 indexTable = new int[2 * list1.Count];
             }
-            for (int i = 0; i < c.Length; i++)
+            for (int i = 0; i < matches.Length; i++)
             {
-                c[i] = 0;
+                matches[i] = 0;
             }
             JaroWinkler jaroWinkerDis = new JaroWinkler();
             double max = 0.8;
@@ -77,8 +77,8 @@ namespace PC8824.Utils
                     if (dis >= max)
                     {
                         max = dis;
-                        c[2 * i] = i;
-                        c[2 * i + 1] = j;
+                        matches[2 * i] = i;
+                        matches[2 * i + 1] = j;
                     }
                 }
                 max = 0.8;//重置
@@ -93,12 +93,12 @@ namespace PC8824.Utils
         /// <returns></returns>
         public static int getCurrentIndex(int i)
         {
-            for (int j = 0; j < c.Length; j += 2)
+            for (int j = 0; j < matches.Length; j += 2)
             {
-                var name = c[j];
-                if (name == i)
+                var position = matches[j];
+                if (position == i)
                 {
-                    return c[j + 1];
+                    return matches[j + 1];
                 }
             }
             return 0;//收听播号和振铃可能会用到。
@@ -111,9 +111,9 @@ namespace PC8824.Utils
         /// <returns></returns>
         public static int GetIndexTable(int index)
         {
-            for (int i = 1; i < c.Length; i += 2)
+            for (int i = 1; i < matches.Length; i += 2)
             {
-                if (index == c[i])
+                if (index == matches[i])
                 {
                     return indexTable[i];
                 }
@@ -130,15 +130,15 @@ namespace PC8824.Utils
         {
             for (int i = 1; i < 2 * length; i += 2)
             {
-                indexTable[i] = c[i] - 1;
-                indexTable[i - 1] = c[i] - 1;
+                indexTable[i] = matches[i] - 1;
+                indexTable[i - 1] = matches[i] - 1;
             }
-            String nnn = "";
-            for( int ii=0;ii<c.Length;ii++)
+            String indexes = "";
+            for( int ii=0;ii<matches.Length;ii++)
             {
-                nnn += c[ii].ToString() + "\t";
+                indexes += matches[ii].ToString() + "\t";
             }
-            LogUtils.LogInfo("Sound playing equipment index is:" + nnn);
+            LogUtils.LogInfo("Sound playing equipment index is:" + indexes);
         }
 
 
@@ -153,17 +153,17 @@ namespace PC8824.Utils
                 List<string> RecordName = new List<string>(Record_Volume.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
                 
                 AddDllSystemDefault(RecordName);
-                AmudiaToWaibaoOut(OutputDevice, RecordName);
-                String ndi = "";
-                OutputDevice.ForEach(num => {
-                    ndi += num + "\t";
+                MatchNAudioToDllOut(OutputDevice, RecordName);
+                String naudioNames = "";
+                OutputDevice.ForEach(name => {
+                    naudioNames += name + "\t";
                 });
-                LogUtils.LogInfo("NAudio Radio equipment is:" + ndi);
-                String ndd = "";
-                RecordName.ForEach(num => {
-                    ndd += num + "\t";
+                LogUtils.LogInfo("NAudio Radio equipment is:" + naudioNames);
+                String dllNames = "";
+                RecordName.ForEach(name => {
+                    dllNames += name + "\t";
                 });
-                LogUtils.LogInfo("DLL Radio equipment is:" + ndd);
+                LogUtils.LogInfo("DLL Radio equipment is:" + dllNames);
             }
             else
             {
@@ -171,17 +171,17 @@ namespace PC8824.Utils
             }
         }
 
-        public static void AmudiaToWaibaoOut(List<string> list1, List<string> list2)
+        public static void MatchNAudioToDllOut(List<string> list1, List<string> list2)
         {
             // Two slots a device: the tables grow when the list has more than ten.
-            if (cOut.Length < 2 * list1.Count)
+            if (matchesOut.Length < 2 * list1.Count)
             {
-                cOut = new int[2 * list1.Count];
+                matchesOut = new int[2 * list1.Count];
                 indexTableOut = new int[2 * list1.Count];
             }
-            for (int i = 0; i < cOut.Length; i++)
+            for (int i = 0; i < matchesOut.Length; i++)
             {
-                cOut[i] = 0;
+                matchesOut[i] = 0;
             }
             JaroWinkler jaroWinkerDis = new JaroWinkler();
             double max = 0.8;
@@ -193,8 +193,8 @@ namespace PC8824.Utils
                     if (dis >= max)
                     {
                         max = dis;
-                        cOut[2 * i] = i;
-                        cOut[2 * i + 1] = j;
+                        matchesOut[2 * i] = i;
+                        matchesOut[2 * i + 1] = j;
                     }
                 }
                 max = 0.8;//重置
@@ -210,15 +210,15 @@ namespace PC8824.Utils
         {
             for (int i = 1; i < 2 * length; i += 2)
             {
-                indexTableOut[i] = cOut[i] - 1;
-                indexTableOut[i - 1] = cOut[i] - 1;
+                indexTableOut[i] = matchesOut[i] - 1;
+                indexTableOut[i - 1] = matchesOut[i] - 1;
             }
-            String nnn = "";
-            for (int ii = 0; ii < cOut.Length; ii++)
+            String indexes = "";
+            for (int ii = 0; ii < matchesOut.Length; ii++)
             {
-                nnn += cOut[ii].ToString() + "\t";
+                indexes += matchesOut[ii].ToString() + "\t";
             }
-            LogUtils.LogInfo("Radio equipment index is:" + nnn);
+            LogUtils.LogInfo("Radio equipment index is:" + indexes);
         }
         /// <summary>
         /// 根据设备的原始index 获取正确的index
@@ -227,9 +227,9 @@ namespace PC8824.Utils
         /// <returns></returns>
         public static int GetIndexTableOut(int index)
         {
-            for (int i = 1; i < cOut.Length; i += 2)
+            for (int i = 1; i < matchesOut.Length; i += 2)
             {
-                if (index == cOut[i])
+                if (index == matchesOut[i])
                 {
                     return indexTableOut[i];
                 }
@@ -244,12 +244,12 @@ namespace PC8824.Utils
         /// <returns></returns>
         public static int getCurrentIndexOut(int i)
         {
-            for (int j = 0; j < cOut.Length; j += 2)
+            for (int j = 0; j < matchesOut.Length; j += 2)
             {
-                var name = cOut[j];
-                if (name == i)
+                var position = matchesOut[j];
+                if (position == i)
                 {
-                    return cOut[j + 1];
+                    return matchesOut[j + 1];
                 }
             }
             return 0;//收听播号和振铃可能会用到。
