@@ -24,12 +24,12 @@ namespace PC8824.Utils
             // with the braces kept. Text outside braces is dropped, and a group broken by a
             // newline is not matched. Empty input gives an empty array.
             var matches = System.Text.RegularExpressions.Regex.Matches(arrs, @"\{.*?\}");
-            string[] arr1 = new string[matches.Count];
+            string[] parts = new string[matches.Count];
             for (int i = 0; i < matches.Count; i++)
             {
-                arr1[i] = matches[i].Value;
+                parts[i] = matches[i].Value;
             }
-            return arr1;
+            return parts;
         }
 
         public static bool ValidateMacAddress(string macAddress)

@@ -13,10 +13,10 @@ namespace PC8824.ViewModel
     public class LoginViewModel : ViewModelBase
     {
         public static SavaDataModel savaData = new SavaDataModel();//只保存端IP和Port
-        private static SocketUtils su;
+        private static SocketUtils socketUtils;
         public static bool ClickConnect = false; //自动连接触发
         public static bool isConnecting = false; //连接处理
-        LoginModel obj = new LoginModel();
+        LoginModel loginModel = new LoginModel();
         #region 属性
         public LoginViewModel()
         {
@@ -27,26 +27,26 @@ namespace PC8824.ViewModel
         }
         public String Ip
         {
-            get {return obj.Ip;}
-            set {obj.Ip = value;OnPropertyChanged(nameof(Ip)); }
+            get {return loginModel.Ip;}
+            set {loginModel.Ip = value;OnPropertyChanged(nameof(Ip)); }
         }
 
         public String Port
         {
-            get { return obj.Port;}
-            set {obj.Port=value;   OnPropertyChanged(nameof(Port)); }
+            get { return loginModel.Port;}
+            set {loginModel.Port=value;   OnPropertyChanged(nameof(Port)); }
         }
 
         public String ConnectStatus
         {
-           get { return obj.ConnectStatus; }
-            set { obj.ConnectStatus = value;  OnPropertyChanged("ConnectStatus"); }
+           get { return loginModel.ConnectStatus; }
+            set { loginModel.ConnectStatus = value;  OnPropertyChanged("ConnectStatus"); }
         }
 
         public Brush Color
         {
-            get { return obj.Color; }
-            set {  obj.Color = value;  OnPropertyChanged(nameof(Color)); }
+            get { return loginModel.Color; }
+            set {  loginModel.Color = value;  OnPropertyChanged(nameof(Color)); }
         }
         #endregion
 
@@ -149,7 +149,7 @@ namespace PC8824.ViewModel
         /// </summary>
         private void ConnectionFailDeal()
         {
-            su?.Closed(); 
+            socketUtils?.Closed(); 
             MainWindow.window.btn_DisConnect.IsEnabled = true;
             MainWindow.window.Connect_Status.Text = "Timeout";
             MainWindow.window.Connect_Status.Foreground = Brushes.Red;
@@ -176,8 +176,8 @@ namespace PC8824.ViewModel
         {
             bool connectResult = await Task.Run(() =>
             {
-                su = SocketUtils.GetInstance();
-                return su.ConnectServer(ip, port);
+                socketUtils = SocketUtils.GetInstance();
+                return socketUtils.ConnectServer(ip, port);
             });
             return connectResult; 
         }
@@ -253,7 +253,7 @@ namespace PC8824.ViewModel
 
                 if (result == MessageBoxResult.OK)
                 {
-                    su?.Closed(); 
+                    socketUtils?.Closed(); 
                     MainWindow.window.btn_Connect.IsEnabled = true;
                     MainWindow.window.ip_Content.IsEnabled = true;
                     MainWindow.window.port_Content.IsEnabled = true;
@@ -272,9 +272,9 @@ namespace PC8824.ViewModel
         /// </summary>
         public static void btn_DisConnect_NoAck()
         {
-            if (SocketUtils.IsTureTcpServer && su != null)
+            if (SocketUtils.IsTureTcpServer && socketUtils != null)
             {
-                su.Closed();
+                socketUtils.Closed();
                 MainWindow.window.btn_Connect.IsEnabled = true;
                 MainWindow.window.ip_Content.IsEnabled = true;
                 MainWindow.window.port_Content.IsEnabled = true;

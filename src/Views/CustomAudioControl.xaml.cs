@@ -44,37 +44,37 @@ namespace PC8824.Views
                 Title = (string)FindResource("Select_Ring")
             };
 
-            var TextBlock = sender as Button;
+            var button = sender as Button;
             if (openFileDialog.ShowDialog() == true)
             {
                 // 确认是wav或mp3文件
-                if (TextBlock == null) { return; }
+                if (button == null) { return; }
                 string MusicPath = openFileDialog.FileName;
                 // The extension is rechecked here because the dialog filter does not stop a user
                 // from typing a file name with another extension.
                 if (Path.GetExtension(MusicPath).Equals(".wav", StringComparison.OrdinalIgnoreCase)
                     || Path.GetExtension(MusicPath).Equals(".mp3", StringComparison.OrdinalIgnoreCase))
                 {
-                    switch (TextBlock.Name)
+                    switch (button.Name)
                     {
                         case "ICM_btn":
                             if (MusicPath != "")
                             {
                                 // 获取返回值 & 文件路径编码设置
                                 byte[] errMsg = new byte[128];
-                                byte[] PatInpFileA = GetDiffAreaCodding(MusicPath);
+                                byte[] pathBytes = GetDiffAreaCodding(MusicPath);
                                 // The limit counts encoded bytes including the trailing zero, so
                                 // it depends on the system language. In UTF-8, 33 Chinese
                                 // characters make 99 bytes plus 1 and pass, while 34 make 102 plus
                                 // 1 and fail.
-                                if (PatInpFileA.Length > 100)
+                                if (pathBytes.Length > 100)
                                 {
                                     StringUtils.ToastShow((string)FindResource("String_ToLong"), (string)FindResource("Error"));
                                     return;
                                 }
                                 // Only 0 accepts the file. A negative result keeps the previous
                                 // path, and a positive result changes nothing.
-                                int lRes = GalbevexMedia.CheckWavFile(PatInpFileA, errMsg, 128);
+                                int lRes = GalbevexMedia.CheckWavFile(pathBytes, errMsg, 128);
                                 int nullIndex = Array.IndexOf(errMsg, (byte)0);
                                 string errMsgStr = Encoding.Default.GetString(errMsg, 0, nullIndex);
                                 if (lRes < 0)
@@ -102,13 +102,13 @@ namespace PC8824.Views
                             {
                                 // 获取返回值 & 文件路径编码设置
                                 byte[] errMsg = new byte[128];
-                                byte[] PatInpFileA = GetDiffAreaCodding(MusicPath);
-                                if (PatInpFileA.Length > 100)
+                                byte[] pathBytes = GetDiffAreaCodding(MusicPath);
+                                if (pathBytes.Length > 100)
                                 {
                                     StringUtils.ToastShow((string)FindResource("String_ToLong"), (string)FindResource("Error"));
                                     return;
                                 }
-                                int lRes = GalbevexMedia.CheckWavFile(PatInpFileA, errMsg, 128);
+                                int lRes = GalbevexMedia.CheckWavFile(pathBytes, errMsg, 128);
                                 int nullIndex = Array.IndexOf(errMsg, (byte)0);
                                 string errMsgStr = Encoding.Default.GetString(errMsg, 0, nullIndex);
                                 if (lRes < 0)
@@ -212,13 +212,12 @@ namespace PC8824.Views
                 if (MusicPath != null)
                 {
                     int lRes;
-                    // This holds the encoded, zero-terminated path, not an error buffer.
-                    byte[] errMsg = GetDiffAreaCodding(MusicPath); // 获取返回值 & 文件路径编码设置
+                    byte[] pathBytes = GetDiffAreaCodding(MusicPath); // 获取返回值 & 文件路径编码设置
                     // The button caption carries the play state: Play_Music starts playback, and
                     // any other caption stops it.
                     if (PlayButton.Content.ToString() == (string)FindResource("Play_Music"))
                     {
-                        lRes = GalbevexMedia.PlayFileA(errMsg, MainWindow.receive_interface, 1);
+                        lRes = GalbevexMedia.PlayFileA(pathBytes, MainWindow.receive_interface, 1);
                         LogUtils.LogInfo((isICM ? "ICM" : "CO") + " Music Playing");
                         if (lRes != 0)
                         {

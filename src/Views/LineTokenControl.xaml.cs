@@ -36,9 +36,6 @@ namespace PC8824.Views
         /// </summary>
         public void Show()
         {
-            var str2 = LineToken.SecurePassword;
-            var str3 = new System.Net.NetworkCredential(string.Empty, str2);
-            var password2 = str3.Password;
             if (!string.IsNullOrEmpty(LineToken.Password))
             {
                 LineTokenValue = LineToken.Password;
@@ -81,24 +78,22 @@ namespace PC8824.Views
         private void SaveData(object sender, RoutedEventArgs e)
         {
 
-            var str2 = LineToken.SecurePassword;
-            var str3 = new System.Net.NetworkCredential(string.Empty, str2);
-            var password2 = str3.Password;
+            var password = new System.Net.NetworkCredential(string.Empty, LineToken.SecurePassword).Password;
             var alertMessageBox = new AlertMessageBox();
-            if (password2 != "")
+            if (password != "")
             {
-                LineTokenValue = password2;
+                LineTokenValue = password;
                 // The stored token is untrimmed, but the sent bytes are trimmed. For example, " ab
                 // " is saved as is and sent as 2 bytes.
-                Properties.Settings.Default.LineToken = password2;
+                Properties.Settings.Default.LineToken = password;
                 Properties.Settings.Default.Save();
-                var buffer3 = System.Text.Encoding.UTF8.GetBytes(password2.Trim());
+                var tokenBytes = System.Text.Encoding.UTF8.GetBytes(password.Trim());
                 // The length is the UTF-8 byte count, which exceeds the character count for
                 // non-ASCII text.
-                var sendEvtInfoMessage2 = SocketUtils.SendEvtInfoMessage("LINE_TOKEN",
-                    buffer3.Length, buffer3);
+                var sent = SocketUtils.SendEvtInfoMessage("LINE_TOKEN",
+                    tokenBytes.Length, tokenBytes);
                 LogUtils.LogInfo("发送Line_Token");
-                if (sendEvtInfoMessage2)
+                if (sent)
                 {
                     LogUtils.LogInfo("LineToken Sent Success!!!");
                     alertMessageBox.ShowCustomMessageBox((string)Application.Current.FindResource("Update_Success"));
@@ -133,17 +128,17 @@ namespace PC8824.Views
         private void SendEventStatus()
         {
             // The payload is always 8 bytes. Only the first three are set, and the rest stay zero.
-            var buffer3 = new byte[8];
+            var conditions = new byte[8];
             
             // Each flag becomes ASCII '0' or '1' (48 or 49). Byte order is boot, offline, missed
             // call, unlike the on-screen order.
-            buffer3[0] = (byte)(ushort)((SystemBootChecked ? 1 : 0) + 48);
-            buffer3[1] = (byte)(ushort)((OfflineNotificationChecked ? 1 : 0) + 48);
-            buffer3[2] = (byte)(ushort)((MissedCallNotificationChecked ? 1 : 0) + 48);
+            conditions[0] = (byte)((SystemBootChecked ? 1 : 0) + 48);
+            conditions[1] = (byte)((OfflineNotificationChecked ? 1 : 0) + 48);
+            conditions[2] = (byte)((MissedCallNotificationChecked ? 1 : 0) + 48);
 
-            var sendEvtInfoMessage2 = SocketUtils.SendEvtInfoMessage("LINE_PUSH_CONDITION", buffer3.Length, buffer3);
+            var sent = SocketUtils.SendEvtInfoMessage("LINE_PUSH_CONDITION", conditions.Length, conditions);
             LogUtils.LogInfo("发送LineToken事件");
-            if (sendEvtInfoMessage2)
+            if (sent)
             {
                 var alertMessageBox = new AlertMessageBox();
                 alertMessageBox.ShowCustomMessageBox((string)Application.Current.FindResource("Update_Success"));
@@ -152,7 +147,7 @@ namespace PC8824.Views
 
             // This logs the bytes in boot, missed call, offline order. For example, boot and
             // missed call on gives "49 49 48".
-            LogUtils.LogInfo("你选择设置的line Token Event 为" + buffer3[0].ToString() + "\t" + buffer3[2].ToString() + "\t" + buffer3[1].ToString());
+            LogUtils.LogInfo("你选择设置的line Token Event 为" + conditions[0].ToString() + "\t" + conditions[2].ToString() + "\t" + conditions[1].ToString());
         }
     }
 }

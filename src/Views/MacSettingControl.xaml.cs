@@ -19,8 +19,7 @@ namespace PC8824.Views
         {
             InitializeComponent();
 
-            var N = Properties.Settings.Default.IsMacAuto;
-            isMacAuto = N;
+            isMacAuto = Properties.Settings.Default.IsMacAuto;
 
             ManualModeMacMacList = Constants.AuthMacAddress.Distinct().ToList();
             ManualModeMacInfo.SelectedIndex = ManualModeMacMacList.IndexOf(SelectedMacAdd);
@@ -29,7 +28,7 @@ namespace PC8824.Views
             AutoModeMacMacList = Constants.AuthMacAddress.
                                           Distinct().
                                           Take(5).
-                                          ToList(); ;
+                                          ToList();
             this.DataContext = this;
 
             AutoModeMacInfo.SelectedIndex = 0;
@@ -55,10 +54,10 @@ namespace PC8824.Views
             {
                 SelectedMacAdd = Properties.Settings.Default.ComboBoxSelectedItem;
                 ManualModeMacInfo.SelectedItem = SelectedMacAdd;
-                var t = ManualModeMacMacList.IndexOf(SelectedMacAdd);
+                var index = ManualModeMacMacList.IndexOf(SelectedMacAdd);
                 // A saved address that is no longer in the list falls back to the first listed
                 // one, which is shown on the main window and saved in its place.
-                if (t == -1)
+                if (index == -1)
                 {
                     SelectedMacAdd = ManualModeMacMacList[0];
                     MainWindow.window.Mac_Content.Text = SelectedMacAdd;//修改前页面值

@@ -70,11 +70,11 @@ namespace PC8824.Views
             {
                 // ismute is read before the send, so the button shows the reverse of the earlier
                 // state: muted before is logged as Enable and shown as ON.
-                var t = PreAudioUtils.ismute;
-                LogUtils.LogInfo("Touch Tone(Switch):" + (t ? "Enable" : "Disable"));
+                var wasMuted = PreAudioUtils.ismute;
+                LogUtils.LogInfo("Touch Tone(Switch):" + (wasMuted ? "Enable" : "Disable"));
                 SendInfoToServer.Send_TouchTone();
-                TouchToneStatus.IsChecked = t;
-                TouchToneStatus.Content = t ? "ON" : "OFF";
+                TouchToneStatus.IsChecked = wasMuted;
+                TouchToneStatus.Content = wasMuted ? "ON" : "OFF";
             }
         }
 

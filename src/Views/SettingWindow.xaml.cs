@@ -102,7 +102,6 @@ namespace PC8824.Views
         public static void UpdateDllDevicesList()
         {
             Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
-            Encoding big5 = Encoding.GetEncoding("big5");
 
             byte[] inbuffer = new byte[1000];
             byte[] outbuffer = new byte[1000];
@@ -115,7 +114,7 @@ namespace PC8824.Views
             GalbevexMedia.Get_waveOutDev(outbuffer);
             int length2 = Array.IndexOf(outbuffer, (byte)0);
 
-            // Decoded with the shared encoding, not the local big5.
+            // Decoded with the shared encoding.
             string record_volme = encoding.GetString(inbuffer, 0, length1);
             string call_play_volume = encoding.GetString(outbuffer, 0, length2);
 
@@ -129,7 +128,6 @@ namespace PC8824.Views
         {
             //系统音频
             Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
-            Encoding big5 = Encoding.GetEncoding("big5");
 
             byte[] inbuffer = new byte[1000];
             byte[] outbuffer = new byte[1000];
@@ -157,11 +155,11 @@ namespace PC8824.Views
             StringMatchUtils.CallPlay_Volume = call_play_volume;
             StringMatchUtils.Record_Volume = record_volme;
             //遍历Windows 的媒体输出设备 (扬声器、耳机等)
-            Stopwatch Stopwatch = new Stopwatch();
-            Stopwatch.Start();
+            Stopwatch stopwatch = new Stopwatch();
+            stopwatch.Start();
 
-            using var enum1 = new MMDeviceEnumerator();
-            foreach (var endpoint in enum1.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active))
+            using var renderEnumerator = new MMDeviceEnumerator();
+            foreach (var endpoint in renderEnumerator.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active))
             {
                 callPlayList.Add(endpoint.FriendlyName);
                 endpoint.Dispose();
@@ -173,16 +171,15 @@ namespace PC8824.Views
 
             //遍历Windows 的媒体输入设备 (麦克风等)
             //调用电话时，录音音频。（电脑接收声音）
-            using var eum2 = new MMDeviceEnumerator();
-            foreach (var endpoint in eum2.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active))
+            using var captureEnumerator = new MMDeviceEnumerator();
+            foreach (var endpoint in captureEnumerator.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active))
             {
                 callRecordList.Add(endpoint.FriendlyName);
                 endpoint.Dispose();
             }
             AudioSettingControl.CallRecordSources = callRecordList;
-            Stopwatch.Stop();
-            TimeSpan timespan = Stopwatch.Elapsed;
-            LogUtils.LogInfo("加载本地音频输入输出接口Time Spent:" + timespan.ToString());
+            stopwatch.Stop();
+            LogUtils.LogInfo("加载本地音频输入输出接口Time Spent:" + stopwatch.Elapsed.ToString());
             // A failed match is only logged; the source lists set above stay in place.
             try
             {

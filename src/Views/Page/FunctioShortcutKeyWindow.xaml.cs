@@ -97,13 +97,13 @@ namespace PC8824.Views.Page
 
 			Button button = (Button)sender;
 			DataItem dataContext = (DataItem)button.DataContext;
-			AutoCallUtils ac = new AutoCallUtils();
-			string keyValue = dataContext.FunctionKey.ToString();
-			bool isMath = ac.CharToDigButtons(keyValue);
+			AutoCallUtils autoCall = new AutoCallUtils();
+			string keyValue = dataContext.FunctionKey;
+			bool accepted = autoCall.CharToDigButtons(keyValue);
 
 			// A code is only dialled when CharToDigButtons accepts it; otherwise it is logged and
 			// nothing else happens.
-			if (isMath) { ac.DialNumber(250); } 
+			if (accepted) { autoCall.DialNumber(250); } 
 			else 
 			{ LogUtils.LogInfo(keyValue + "有误!"); }
 		}
