@@ -44,7 +44,7 @@ namespace PC8824
         protected override void OnStartup(StartupEventArgs e)
         {
             //防止程序多开，一般用不到，但是以防用户使用快捷键开启程序会开启多个，
-            if (!Constants.IsDug)
+            if (!Constants.IsDebug)
             {
                 // The named mutex allows one running instance. A second process finds it already
                 // exists, shuts down and returns before any initialisation. The field holds the

@@ -674,8 +674,8 @@ namespace PC8824
                             missedCall = new MissedCallNotifyWindow();
                         }
 
-                        // While Constants.IsDug is set, no pop-ups are shown.
-                        if (!Constants.IsDug)
+                        // While Constants.IsDebug is set, no pop-ups are shown.
+                        if (!Constants.IsDebug)
                         {
                             missedCall.Show();
                         }
@@ -686,12 +686,12 @@ namespace PC8824
                         if (isToastWindow)
                         {
                             /* 自动应答 */
-                            if (Constants.IsAutoRespose && Constants.IsDug)
+                            if (Constants.IsAutoRespose && Constants.IsDebug)
                             {
                                 model.DigitButtonPressDeal(DigitButton.microphone);
                             }
                         }
-                        if (!Constants.IsDug)
+                        if (!Constants.IsDebug)
                         {
                             ShowCallWinDow();
                         }

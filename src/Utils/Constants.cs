@@ -12,7 +12,7 @@ namespace PC8824.Utils
         /// <summary>
         /// The debug switch: it shows the test controls of the help page and hides the pop-ups.
         /// </summary>
-        public static bool IsDug = false;
+        public static bool IsDebug = false;
 
         /// <summary>
         /// Answers calls by itself while debugging; the auto-dial test turns it off.

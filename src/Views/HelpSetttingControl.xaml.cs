@@ -35,9 +35,9 @@ namespace PC8824.Views
         public HelpSetttingControl()
         {
             InitializeComponent();
-            // The test controls are filled and shown only when Constants.IsDug is true. Otherwise
+            // The test controls are filled and shown only when Constants.IsDebug is true. Otherwise
             // the combo box stays empty.
-            if (Constants.IsDug)
+            if (Constants.IsDebug)
             {
                 this.numberComboBox.Visibility = System.Windows.Visibility.Visible;
                 this.SaveButton.Visibility = System.Windows.Visibility.Visible;
