@@ -82,7 +82,6 @@ namespace PC8824.Views
                 // Auto-response is off while auto-dialing and is turned back on when the loop
                 // stops.
                 Constants.IsAutoRespose = false;
-                cancellationTokenSource = null;
                 cancellationTokenSource = new CancellationTokenSource();
             }
             while (isButtonOn)

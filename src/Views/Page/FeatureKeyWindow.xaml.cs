@@ -16,11 +16,11 @@ namespace PC8824.Views.Page
         private void Btn_Dial_Click(object sender, RoutedEventArgs e)
         {
             string code = FeatureCodeBox.Text.Trim();
-            AutoCallUtils ac = new AutoCallUtils();
-            if (code.Length > 0 && StringUtils.CheckFeatureKeyNum(code) && ac.CharToDigButtons(code))
+            AutoCallUtils autoCall = new AutoCallUtils();
+            if (code.Length > 0 && StringUtils.CheckFeatureKeyNum(code) && autoCall.CharToDigButtons(code))
             {
                 LogUtils.LogInfo("Dial feature code " + code);
-                ac.DialNumber(250);
+                autoCall.DialNumber(250);
             }
             else
             {
